@@ -1,0 +1,6 @@
+namespace MELVOLIN.Assistor.Lite {
+
+    /// <summary>App</summary>
+    public partial class App : System.Windows.Application {
+    }
+}

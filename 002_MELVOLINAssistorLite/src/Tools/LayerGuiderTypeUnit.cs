@@ -1,0 +1,9 @@
+namespace MELVOLIN.Assistor.Lite.Tools
+{
+    public enum LayerGuiderTypeUnit
+    {
+        PX = 1,
+        PT = 2,
+        SP = 3,
+    }
+}

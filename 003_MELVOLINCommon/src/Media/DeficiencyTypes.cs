@@ -1,0 +1,11 @@
+namespace MELVOLIN.Common.Media
+{
+    public enum DeficiencyTypes
+    {
+        Normal,
+        Protanomaly,
+        Deuteranomaly,
+        Tritanomaly,
+        Achromatopsia,
+    }
+}

@@ -1,0 +1,9 @@
+namespace MELVOLIN.Common
+{
+    public enum PlatformType
+    {
+        Windows,
+        Linux,
+        Mac,
+    }
+}

@@ -1,0 +1,12 @@
+namespace MELVOLIN.Common.Photoshop.Undocumented
+{
+    /// <summary>
+    /// No members.
+    /// </summary>
+    class EngineData
+    {
+        public EngineData()
+        {
+        }
+    }
+}
