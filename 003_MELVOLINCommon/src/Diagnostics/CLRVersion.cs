@@ -16,5 +16,6 @@ namespace MELVOLIN.Common.Diagnostics
         Net35ServicePack1 = 128,
         Net4Full = 256,
         Net4Client = 512,
+        V4 = Net4Full | Net4Client,
     }
 }

@@ -9,7 +9,7 @@ namespace MELVOLIN.Common.Math
     {
         private static bool IsAndroidUnitType(UnitType type)
         {
-            return type == UnitType.Android || type == UnitType.MDPI || type == UnitType.TVDPI || type == UnitType.HDPI || type == UnitType.XHDPI || type == UnitType.XXHDPI;
+            return type == UnitType.LDPI || type == UnitType.MDPI || type == UnitType.TVDPI || type == UnitType.HDPI || type == UnitType.XHDPI || type == UnitType.XXHDPI;
         }
 
         public static double Convert(double val, UnitType sourceUnit, UnitType targetUnit, double dpi = 96)

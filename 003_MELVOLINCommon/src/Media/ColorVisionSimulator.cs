@@ -8,15 +8,15 @@ namespace MELVOLIN.Common.Media
     /// </summary>
     public class ColorVisionSimulator
     {
-        private static Dictionary<DeficiencyTypes, Margin> recipes;
+        private static Dictionary<DeficiencyTypes, ConfusionLine> recipes;
 
         static ColorVisionSimulator()
         {
-            recipes = new Dictionary<DeficiencyTypes, Margin>();
-            recipes[DeficiencyTypes.Normal] = new Margin(1, 1, 1, 1, false);
-            recipes[DeficiencyTypes.Protanomaly] = new Margin(0.7465, 0.2535, 1.273463, -0.073894, true);
-            recipes[DeficiencyTypes.Deuteranomaly] = new Margin(1.4, -0.4, 0.968437, 0.003331, true);
-            recipes[DeficiencyTypes.Tritanomaly] = new Margin(0.1748, 0, 0.062921, 0.292119, true);
+            recipes = new Dictionary<DeficiencyTypes, ConfusionLine>();
+            recipes[DeficiencyTypes.Normal] = new ConfusionLine(1, 1, 1, 1, false);
+            recipes[DeficiencyTypes.Protanomaly] = new ConfusionLine(0.7465, 0.2535, 1.273463, -0.073894, true);
+            recipes[DeficiencyTypes.Deuteranomaly] = new ConfusionLine(1.4, -0.4, 0.968437, 0.003331, true);
+            recipes[DeficiencyTypes.Tritanomaly] = new ConfusionLine(0.1748, 0, 0.062921, 0.292119, true);
         }
         /// <summary>
         /// 将色觉效果应用于图片
@@ -27,7 +27,7 @@ namespace MELVOLIN.Common.Media
         /// <param name="deficiencyTypes">색약 종류</param>
         public unsafe static void ApplyColorVision(IntPtr src, int width, int height, DeficiencyTypes deficiencyTypes)
         {
-            if (deficiencyTypes == DeficiencyTypes.Unknown)
+            if (deficiencyTypes == DeficiencyTypes.Normal)
             {
                 return;
             }
@@ -56,12 +56,12 @@ namespace MELVOLIN.Common.Media
             {
                 double fx, fy, xr, zr, yrv, ygv, ybv;
                 double pyz, qyz, fv, sv, av, nv, dv, mv;
-                Margin rec1 = recipes[deficiencyTypes];
-                pyz = rec1.Left;
-                qyz = rec1.Top;
-                fv = rec1.Right;
-                sv = rec1.Bottom;
-                av = rec1.Weight;
+                ConfusionLine rec1 = recipes[deficiencyTypes];
+                pyz = rec1.X;
+                qyz = rec1.Y;
+                fv = rec1.M;
+                sv = rec1.YInt;
+                av = rec1.Amount;
 
 
                 for (l = 0, i = h; l < i; l += 4)

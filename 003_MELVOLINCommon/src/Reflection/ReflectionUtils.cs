@@ -7,7 +7,7 @@ using System.Reflection.Emit;
 
 namespace MELVOLIN.Common.Reflection
 {
-    public static class ReflectionUtils
+    public static partial class ReflectionUtils
     {
         private delegate MethodBase CallerMethodResolver(ref int p0);
         private static readonly CallerMethodResolver callerMethodResolver;

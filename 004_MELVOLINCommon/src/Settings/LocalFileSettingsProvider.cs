@@ -38,9 +38,10 @@ namespace MELVOLIN.Common.Settings
 
         protected override Stream OpenStream(SettingsBase settings)
         {
-            // OpenOrCreate lets the first Load read an empty file; the directory has to exist
-            // already.
-            return File.Open(GetFilename(settings), FileMode.OpenOrCreate);
+            // OpenOrCreate lets the first Load read an empty file in a folder made here.
+            var filename = GetFilename(settings);
+            Directory.CreateDirectory(Path.GetDirectoryName(filename));
+            return File.Open(filename, FileMode.OpenOrCreate);
         }
     }
 }

@@ -14,7 +14,7 @@ namespace MELVOLIN.Common.Framework.Service
         DateTime _localTimeWhenNetworkTime = DateTime.MinValue;
         public DateTime GetDateTime()
         {
-            if (Math.Abs((DateTime.Now - _localTimeWhenNetworkTime).TotalSeconds) < 5)
+            if (System.Math.Abs((DateTime.Now - _localTimeWhenNetworkTime).TotalSeconds) < 5)
             {
                 return _networrkTime;
             }

@@ -10,6 +10,12 @@ namespace MELVOLIN.Common.Framework.Service
         Error = 3,
         Warning = 4,
         Critical = 5,
+        AssistorLite = 6,
+        Fail = 7,
+        Use = 8,
+        Tool = 9,
+        MIPS = 10,
+        Normal = 11,
     }
 
     /// <summary>
@@ -25,6 +31,12 @@ namespace MELVOLIN.Common.Framework.Service
         Finalize = 6,
         UnInstall = 7,
         Navigate=8,
-        InvalidDevice = 9
+        InvalidDevice = 9,
+        SplashScreen = 10,
+        SplashClose = 11,
+        Processing = 12,
+        Action_Application = 13,
+        TOOL = 14,
+        Stretched = 15
     }
 }

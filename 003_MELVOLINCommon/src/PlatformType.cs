@@ -1,9 +1,0 @@
-namespace MELVOLIN.Common
-{
-    public enum PlatformType
-    {
-        Windows,
-        Linux,
-        Mac,
-    }
-}

@@ -1,0 +1,9 @@
+namespace MELVOLIN.Common.Framework
+{
+    /// <summary>
+    /// Common base of the application and context initializers.
+    /// </summary>
+    public interface IInitializer
+    {
+    }
+}

@@ -1,0 +1,22 @@
+using MELVOLIN.Common;
+using Xunit;
+
+namespace MELVOLIN.Tests
+{
+    public class CommandLineAndPlatformTests
+    {
+        [Fact]
+        public void ExecuteReturnsTheOutputAndFeedsTheInput()
+        {
+            Assert.Equal("hello\n", CommandLineHelper.Execute("/bin/echo", "hello"));
+            Assert.Equal("piped", CommandLineHelper.Execute("/bin/cat", string.Empty, "piped"));
+        }
+
+        [Fact]
+        public void ThisMachineIsReportedAsLinuxWithItsVersionString()
+        {
+            Assert.Equal(PlatformType.Linux, Platform.RunningPlatform);
+            Assert.Equal(System.Environment.OSVersion.VersionString, Platform.GetOSName());
+        }
+    }
+}
