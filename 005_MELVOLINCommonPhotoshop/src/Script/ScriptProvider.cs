@@ -148,7 +148,7 @@ namespace MELVOLIN.Common.Photoshop.Script
                 }
                 else
                 {
-                    captureFile = Path.GetFullPath(rootDir + @"\script.capture").Replace("\"", "/");
+                    captureFile = Path.GetFullPath(rootDir + @"\script.capture").Replace("\\", "/");
                 }
             }
 
@@ -275,10 +275,9 @@ namespace MELVOLIN.Common.Photoshop.Script
                             try
                             {
                                 var process = new Process();
-                                // The launched script is ps.script in the store root; Initialize
-                                // deletes *.script files, so this one must come from elsewhere
-                                // before use.
-                                process.StartInfo.Arguments = string.Format("-p{0}", rootDir + @"/ps.script");
+                                // The launched script is the dispatcher ps.jsx that Initialize
+                                // copied into the store root.
+                                process.StartInfo.Arguments = string.Format("-p{0}", rootDir + @"/ps.jsx");
                                 process.StartInfo.FileName = psProcessName;
                                 process.Start();
 
@@ -292,7 +291,7 @@ namespace MELVOLIN.Common.Photoshop.Script
                     else
                     {
                         var process = new Process();
-                        process.StartInfo.Arguments = string.Format("-p{0}", rootDir + @"\ps.script");
+                        process.StartInfo.Arguments = string.Format("-p{0}", rootDir + @"\ps.jsx");
                         process.StartInfo.FileName = psProcessName;
                         process.Start();
                     }
@@ -308,7 +307,7 @@ namespace MELVOLIN.Common.Photoshop.Script
                     stopwatch.Stop();
                     // The result file is read only after the notify file is gone, since that
                     // deletion marks the result as complete.
-                    output = File.ReadAllText(rootDir + ScriptProvider.ResultFileName);
+                    output = File.ReadAllText(Path.Combine(rootDir, ScriptProvider.ResultFileName));
                 }
             }
             catch (Exception e)
@@ -424,7 +423,7 @@ namespace MELVOLIN.Common.Photoshop.Script
                 if (Platform.RunningPlatform == PlatformType.Mac)
                 {
                     // On Mac the result is the shell listing of Adobe entries under /Applications.
-                    var result = CommandLineHelper.Execute(@"/bin/sh", string.Empty, "-c \"ls /Applications | grep Adobe\"");
+                    var result = CommandLineHelper.Execute(@"/bin/sh", "-c \"ls /Applications | grep Adobe\"");
 
                     // Remove a break row.
                     result = result.Replace("\n", string.Empty);
@@ -477,8 +476,8 @@ namespace MELVOLIN.Common.Photoshop.Script
                     }
                     else
                     {
-                        resultPath = Path.GetFullPath(rootDir + @"\script.result").Replace("\"", "/");
-                        notifyPath = Path.GetFullPath(rootDir + @"\script.notify").Replace("\"", "/");
+                        resultPath = Path.GetFullPath(rootDir + @"\script.result").Replace("\\", "/");
+                        notifyPath = Path.GetFullPath(rootDir + @"\script.notify").Replace("\\", "/");
                     }
 
                     // Clear notification file.
