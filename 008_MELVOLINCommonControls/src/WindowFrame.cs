@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Markup;
-using Microsoft.Windows.Shell;
+using System.Windows.Shell;
 
 namespace MELVOLIN.Common.Controls
 {

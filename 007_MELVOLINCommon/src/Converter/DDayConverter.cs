@@ -9,7 +9,7 @@ namespace MELVOLIN.Common.Converter
         {
             // Whole days from now, rounded down: 1.5 days ahead gives "1", and half a day past
             // gives "-1".
-            return Math.Floor((value - DateTime.Now).TotalDays).ToString(CultureInfo.InvariantCulture);
+            return System.Math.Floor((value - DateTime.Now).TotalDays).ToString(CultureInfo.InvariantCulture);
         }
 
         protected override DateTime ConvertBack(string value, Type targetType, object parameter, CultureInfo culture)
