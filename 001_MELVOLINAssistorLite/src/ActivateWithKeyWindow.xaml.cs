@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.ComponentModel.Composition;
+using MELVOLIN.Common.Framework;
 using MELVOLIN.Common.WPF.Theme.Metro.Controls;
 using System.Windows.Forms;
 
@@ -37,6 +38,39 @@ namespace MELVOLIN.Assistor.Lite
 			// Activation stays disabled until a key file path is set. Cancelling the file dialog
 			// clears the path and disables it again.
 			e.CanExecute = !string.IsNullOrEmpty(FilePath);
+		}
+
+		private void OnBrowseClick(object sender, RoutedEventArgs e)
+		{
+			OnExecuteOpenCommand();
+		}
+
+		/// <summary>
+		/// The stored licence must be valid now. Otherwise the user picks a key file, whose content
+		/// is checked the same way and stored when valid. False means the program must end.
+		/// </summary>
+		public static bool EnsureLicense()
+		{
+			var settings = ContextManager.GetContextManager<AssistorLiteContextManager>().Settings;
+			if (IsValidLicense(settings.LicenseKeyData)) return true;
+
+			var window = new ActivateWithKeyWindow();
+			if (window.ShowDialog() != true) return false;
+
+			var licenseKeyData = System.IO.File.ReadAllText(window.FilePath).Trim();
+			if (!IsValidLicense(licenseKeyData))
+			{
+				MELVOLIN.Common.Controls.MessageBox.Show("The license key is not valid.", "Activate", MessageBoxButton.OK, MessageBoxImage.Error);
+				return false;
+			}
+			settings.LicenseKeyData = licenseKeyData;
+			return true;
+		}
+
+		private static bool IsValidLicense(string licenseKeyData)
+		{
+			var userInfo = string.IsNullOrEmpty(licenseKeyData) ? null : UserInfo.CreateFromlicenseKeyData(licenseKeyData);
+			return userInfo != null && userInfo.IsValid(System.DateTime.Now);
 		}
 
 		public void OnExecuteOpenCommand()

@@ -66,6 +66,12 @@ namespace MELVOLIN.Assistor.Lite
                     this.Message = "Initialize User Interface.";
                 }
 
+                // Without a valid licence, stored or newly activated, the program ends here.
+                if (!ActivateWithKeyWindow.EnsureLicense())
+                {
+                    return false;
+                }
+
                 sw.Stop();
                 ContextManager.GetContextManager<AssistorLiteContextManager>()
                     .LogContext.Append(LogType.AssistorLite,

@@ -22,15 +22,15 @@ namespace MELVOLIN.Assistor.Lite.Converters
 				// Icons are numbered row by row, left to right: 01 to 03 top, 04 to 06 middle, 07
 				// to 09 bottom. The component URIs resolve inside the named assembly, so the
 				// images must be built into it as resources.
-				case AlignmentType.TopLeft: return new BitmapImage(new Uri(@"/MELVOLIN.Assistor.Lite;component/Resources/Alignment/align_01.png", UriKind.RelativeOrAbsolute));
-				case AlignmentType.TopCenter: return new BitmapImage(new Uri(@"/MELVOLIN.Assistor.Lite;component/Resources/Alignment/align_02.png", UriKind.RelativeOrAbsolute));
-				case AlignmentType.TopRight: return new BitmapImage(new Uri(@"/MELVOLIN.Assistor.Lite;component/Resources/Alignment/align_03.png", UriKind.RelativeOrAbsolute));
-				case AlignmentType.MiddleLeft: return new BitmapImage(new Uri(@"/MELVOLIN.Assistor.Lite;component/Resources/Alignment/align_04.png", UriKind.RelativeOrAbsolute));
-				case AlignmentType.MiddleCenter: return new BitmapImage(new Uri(@"/MELVOLIN.Assistor.Lite;component/Resources/Alignment/align_05.png", UriKind.RelativeOrAbsolute));
-				case AlignmentType.MiddleRight: return new BitmapImage(new Uri(@"/MELVOLIN.Assistor.Lite;component/Resources/Alignment/align_06.png", UriKind.RelativeOrAbsolute));
-				case AlignmentType.BottomLeft: return new BitmapImage(new Uri(@"/MELVOLIN.Assistor.Lite;component/Resources/Alignment/align_07.png", UriKind.RelativeOrAbsolute));
-				case AlignmentType.BottomCenter: return new BitmapImage(new Uri(@"/MELVOLIN.Assistor.Lite;component/Resources/Alignment/align_08.png", UriKind.RelativeOrAbsolute));
-				case AlignmentType.BottomRight: return new BitmapImage(new Uri(@"/MELVOLIN.Assistor.Lite;component/Resources/Alignment/align_09.png", UriKind.RelativeOrAbsolute));
+				case AlignmentType.LeftTop: return new BitmapImage(new Uri(@"/MELVOLIN.Assistor.Lite;component/Resources/Alignment/align_01.png", UriKind.RelativeOrAbsolute));
+				case AlignmentType.CenterTop: return new BitmapImage(new Uri(@"/MELVOLIN.Assistor.Lite;component/Resources/Alignment/align_02.png", UriKind.RelativeOrAbsolute));
+				case AlignmentType.RightTop: return new BitmapImage(new Uri(@"/MELVOLIN.Assistor.Lite;component/Resources/Alignment/align_03.png", UriKind.RelativeOrAbsolute));
+				case AlignmentType.LeftMiddle: return new BitmapImage(new Uri(@"/MELVOLIN.Assistor.Lite;component/Resources/Alignment/align_04.png", UriKind.RelativeOrAbsolute));
+				case AlignmentType.CenterMiddle: return new BitmapImage(new Uri(@"/MELVOLIN.Assistor.Lite;component/Resources/Alignment/align_05.png", UriKind.RelativeOrAbsolute));
+				case AlignmentType.RightMiddle: return new BitmapImage(new Uri(@"/MELVOLIN.Assistor.Lite;component/Resources/Alignment/align_06.png", UriKind.RelativeOrAbsolute));
+				case AlignmentType.LeftBottom: return new BitmapImage(new Uri(@"/MELVOLIN.Assistor.Lite;component/Resources/Alignment/align_07.png", UriKind.RelativeOrAbsolute));
+				case AlignmentType.CenterBottom: return new BitmapImage(new Uri(@"/MELVOLIN.Assistor.Lite;component/Resources/Alignment/align_08.png", UriKind.RelativeOrAbsolute));
+				case AlignmentType.RightBottom: return new BitmapImage(new Uri(@"/MELVOLIN.Assistor.Lite;component/Resources/Alignment/align_09.png", UriKind.RelativeOrAbsolute));
 				default: return null;
 			}
 		}

@@ -19,10 +19,10 @@ namespace MELVOLIN.Assistor.Lite.Converters
 			var alignmentType = (AlignmentType)value;
 			switch (alignmentType)
 			{
-				case AlignmentType.TopLeft: return new BitmapImage(new Uri(@"/MELVOLIN.Assistor.Lite;component/Resources/Alignment/top_left.png", UriKind.RelativeOrAbsolute));
-				case AlignmentType.TopRight: return new BitmapImage(new Uri(@"/MELVOLIN.Assistor.Lite;component/Resources/Alignment/top_right.png", UriKind.RelativeOrAbsolute));
-				case AlignmentType.BottomLeft: return new BitmapImage(new Uri(@"/MELVOLIN.Assistor.Lite;component/Resources/Alignment/bottom_left.png", UriKind.RelativeOrAbsolute));
-				case AlignmentType.BottomRight: return new BitmapImage(new Uri(@"/MELVOLIN.Assistor.Lite;component/Resources/Alignment/bottom_right.png", UriKind.RelativeOrAbsolute));
+				case AlignmentType.LeftTop: return new BitmapImage(new Uri(@"/MELVOLIN.Assistor.Lite;component/Resources/Alignment/top_left.png", UriKind.RelativeOrAbsolute));
+				case AlignmentType.RightTop: return new BitmapImage(new Uri(@"/MELVOLIN.Assistor.Lite;component/Resources/Alignment/top_right.png", UriKind.RelativeOrAbsolute));
+				case AlignmentType.LeftBottom: return new BitmapImage(new Uri(@"/MELVOLIN.Assistor.Lite;component/Resources/Alignment/bottom_left.png", UriKind.RelativeOrAbsolute));
+				case AlignmentType.RightBottom: return new BitmapImage(new Uri(@"/MELVOLIN.Assistor.Lite;component/Resources/Alignment/bottom_right.png", UriKind.RelativeOrAbsolute));
 				default: return null;
 			}
 		}

@@ -18,9 +18,9 @@ namespace MELVOLIN.Assistor.Lite.Converters
 				case LayerGuiderColor.Red: return new SolidColorBrush(Color.FromArgb(255, 248, 48, 48));
 				case LayerGuiderColor.Orange: return new SolidColorBrush(Color.FromArgb(255, 255, 161, 40));
 				case LayerGuiderColor.Green: return new SolidColorBrush(Color.FromArgb(255, 168, 246, 17));
-				case LayerGuiderColor.Sky: return new SolidColorBrush(Color.FromArgb(255, 54, 196, 255));
-				case LayerGuiderColor.Blue: return new SolidColorBrush(Color.FromArgb(255, 180, 0, 255));
-				case LayerGuiderColor.Pink: return new SolidColorBrush(Color.FromArgb(255, 255, 0, 156));
+				case LayerGuiderColor.Blue: return new SolidColorBrush(Color.FromArgb(255, 54, 196, 255));
+				case LayerGuiderColor.Purple: return new SolidColorBrush(Color.FromArgb(255, 180, 0, 255));
+				case LayerGuiderColor.Magenta: return new SolidColorBrush(Color.FromArgb(255, 255, 0, 156));
 				case LayerGuiderColor.White: return new SolidColorBrush(Color.FromArgb(255, 255, 255, 255));
 				case LayerGuiderColor.Black: return new SolidColorBrush(Color.FromArgb(255, 0, 0, 0));
 				// Unknown values fall back to a transparent brush instead of null, so the target

@@ -16,6 +16,11 @@ namespace MELVOLIN.Assistor.Lite.Tools
 	/// <summary>
 	/// Interaction logic for ColorVisionSimulator.xaml
 	/// </summary>
+	[System.ComponentModel.Composition.Export(typeof(ILiteTool))]
+	[System.ComponentModel.Composition.ExportMetadata("Name", "Color Vision Simulator")]
+	[System.ComponentModel.Composition.ExportMetadata("IconNormal", @"/MELVOLIN.Assistor.Lite;component/Resources/Tools/icon_colorvision_nor.png")]
+	[System.ComponentModel.Composition.ExportMetadata("IconSelected", @"/MELVOLIN.Assistor.Lite;component/Resources/Tools/icon_colorvision_sel.png")]
+	[System.ComponentModel.Composition.ExportMetadata("MEF_ENVIRONMENT_METADATA_ORDER", 5)]
 	public partial class ColorVisionSimulator : UserControl, ILiteTool
 	{
 		#region Dependency Properties
@@ -23,7 +28,7 @@ namespace MELVOLIN.Assistor.Lite.Tools
 		/// Changing this property re-runs the simulation through OnPropertyChanged, so the shown
 		/// image always matches the selected type.
 		/// </summary>
-		public static readonly DependencyProperty SelectedDeficiencyTypeProperty = DependencyProperty.Register("SelectedDeficiencyType", typeof(DeficiencyTypes), typeof(ColorVisionSimulator), new UIPropertyMetadata(DeficiencyTypes.None));
+		public static readonly DependencyProperty SelectedDeficiencyTypeProperty = DependencyProperty.Register("SelectedDeficiencyType", typeof(DeficiencyTypes), typeof(ColorVisionSimulator), new UIPropertyMetadata(DeficiencyTypes.Normal));
 
 		public static readonly DependencyProperty SourceProperty = DependencyProperty.Register("Source", typeof(BitmapSource), typeof(ColorVisionSimulator), new UIPropertyMetadata(null));
 		#endregion
@@ -232,7 +237,7 @@ namespace MELVOLIN.Assistor.Lite.Tools
 
 		private BitmapSource ApplySimulation(BitmapSource originalSource, DeficiencyTypes deficiencyType)
 		{
-			this.AppendLog(LogType.MIPS, LogSubType.TOOL, AssistorLogType.GUIDE_MAKER, "", "");
+			this.AppendLog(LogType.MIPS, LogSubType.TOOL, AssistorLogType.ColorVisionSimulator, "", "");
 			// The WriteableBitmap is a new copy, so the source bitmap keeps its pixels.
 			var writeableBitmap = new WriteableBitmap(originalSource);
 			// BackBuffer may only be written between Lock and Unlock.

@@ -153,7 +153,7 @@ namespace MELVOLIN.Assistor.Lite.Tools
 
         protected void OnGenerateGuidelinesCommand(object parameter)
         {
-            this.AppendLog(LogType.MIPS, LogSubType.TOOL, AssistorLogType.GUIDE_MAKER_GENERATE_GUIDELINES, "", "");
+            this.AppendLog(LogType.MIPS, LogSubType.TOOL, AssistorLogType.GuideMaker_Create, "", "");
 			// All ten keys are always sent. A field that is empty or not an integer is sent as
 			// null.
 			var arguments = new Dictionary<string, object>();
@@ -170,7 +170,7 @@ namespace MELVOLIN.Assistor.Lite.Tools
 
 			// A non-empty Exception string is the only failure signal checked here. It is shown to
 			// the user, and focus still returns to the main window.
-			var result = MELVOLIN.Common.Photoshop.Script.ScriptProvider.Execute(ScriptMethodType.GUIDE_MAKER_INIT, arguments);
+			var result = MELVOLIN.Common.Photoshop.Script.ScriptProvider.Execute(ScriptMethodType.Guides, arguments);
 			if (string.IsNullOrEmpty(result.Exception) == false)
 			{
 				MELVOLIN.Common.Controls.MessageBox.Show(result.Exception, "Fail", MessageBoxButton.OK, MessageBoxImage.Asterisk);
@@ -194,24 +194,24 @@ namespace MELVOLIN.Assistor.Lite.Tools
 
 		protected void OnVCenterCommand(object parameter)
 		{
-			this.AppendLog(LogType.MIPS, LogSubType.TOOL, AssistorLogType.GUIDE_MAKER_BTN_V_CENTER, "", "");
+			this.AppendLog(LogType.MIPS, LogSubType.TOOL, AssistorLogType.GuideMaker_VerticalCenter, "", "");
 			// Takes no arguments and acts only on the open document.
-			MELVOLIN.Common.Photoshop.Script.ScriptProvider.Execute(ScriptMethodType.GUIDE_MAKER_V_CENTER, null);
+			MELVOLIN.Common.Photoshop.Script.ScriptProvider.Execute(ScriptMethodType.GuidesVCenter, null);
 			Application.Current.MainWindow.Activate();
 		}
 
 	   protected void OnHCenterCommand(object parameter)
 		{
-            this.AppendLog(LogType.MIPS, LogSubType.TOOL, AssistorLogType.GUIDE_MAKER_BTN_H_CENTER, "", "");
-			MELVOLIN.Common.Photoshop.Script.ScriptProvider.Execute(ScriptMethodType.GUIDE_MAKER_H_CENTER, null);
+            this.AppendLog(LogType.MIPS, LogSubType.TOOL, AssistorLogType.GuideMaker_HorizontalCenter, "", "");
+			MELVOLIN.Common.Photoshop.Script.ScriptProvider.Execute(ScriptMethodType.GuidesHCenter, null);
 			Application.Current.MainWindow.Activate();
 		}
 
         protected void OnClearGuidelinesCommand(object parameter)
         {
-            this.AppendLog(LogType.MIPS, LogSubType.TOOL, AssistorLogType.GUIDE_MAKER_DELETE_LINES, "", "");
+            this.AppendLog(LogType.MIPS, LogSubType.TOOL, AssistorLogType.GuideMaker_Clear, "", "");
 			// Removes guides from the document. The input fields are left as they are.
-			MELVOLIN.Common.Photoshop.Script.ScriptProvider.Execute(ScriptMethodType.GUIDE_MAKER_CLEAR, null);
+			MELVOLIN.Common.Photoshop.Script.ScriptProvider.Execute(ScriptMethodType.GuidesClear, null);
 
             Application.Current.MainWindow.Activate();
         }

@@ -138,7 +138,7 @@ namespace MELVOLIN.Assistor.Lite.Tools
                         this.Tool.ExecuteSnips();
                         break;
 
-                    case GlobalHotKey.Keys.A:
+                    case GlobalHotKey.Keys.E:
                         this.Tool.ExecuteDescription();
                         break;
 
@@ -214,6 +214,11 @@ namespace MELVOLIN.Assistor.Lite.Tools
         {
             // Returns focus to this window after each successful script.
             Application.Current.MainWindow.Activate();
+        }
+
+        private void OnCopyClick(object sender, RoutedEventArgs e)
+        {
+            ExecuteDescriptionCopy();
         }
 
         public void ExecuteDescriptionCopy()

@@ -132,7 +132,7 @@ namespace MELVOLIN.Assistor.Lite.Tools
 			parameters["rowCount"] = Rows;
 			parameters["columnMargin"] = ColumnMargin;
 			parameters["rowMargin"] = RowMargin;
-			this.AppendLog(MELVOLIN.Common.Framework.Service.LogType.Normal, MELVOLIN.Common.Framework.Service.LogSubType.Stretched, AssistorLogType.TilerExecuted);
+			this.AppendLog(MELVOLIN.Common.Framework.Service.LogType.Normal, MELVOLIN.Common.Framework.Service.LogSubType.Stretched, AssistorLogType.Tiler);
 			var result = ScriptProvider.Execute(ScriptMethodType.Tiler, parameters);
 			// A null or empty Exception string counts as success, and nothing is shown.
 			if (!string.IsNullOrEmpty(result.Exception))

@@ -162,7 +162,7 @@ namespace MELVOLIN.Assistor.Lite.Tools
 			if (e.Property == SelectedColorProperty)
 			{
 				Hex.SetBinding(MELVOLIN.Common.Controls.ContentPresenters.TextBoxPresenter.TextProperty, new Binding { Source = this, Path = new PropertyPath(SelectedColorProperty), Mode = BindingMode.OneWay, Converter = new ColorToStringConverter() });
-				Rgb.SetBinding(MELVOLIN.Common.Controls.ContentPresenters.TextBoxPresenter.TextProperty, new Binding { Source = this, Path = new PropertyPath(SelectedColorProperty), Mode = BindingMode.OneWay, Converter = new ColorToStringConverter(), ConverterParameter = "Numeric" });
+				Rgb.SetBinding(MELVOLIN.Common.Controls.ContentPresenters.TextBoxPresenter.TextProperty, new Binding { Source = this, Path = new PropertyPath(SelectedColorProperty), Mode = BindingMode.OneWay, Converter = new ColorToStringConverter(), ConverterParameter = "rgb" });
 			}
 		}
 		#endregion

@@ -115,7 +115,7 @@ namespace MELVOLIN.Assistor.Lite.Tools
         public void ExecutePosition()
         {
             this.AppendLog(LogType.Use, LogSubType.Processing, AssistorLogType.LayerDescriptor_Position);
-            this.Handle(ScriptProvider.Execute(ScriptMethodType.LayerPosition, this.GetPayload()));
+            this.Handle(ScriptProvider.Execute(ScriptMethodType.Position, this.GetPayload()));
         }
 
         /// <summary>
@@ -124,7 +124,7 @@ namespace MELVOLIN.Assistor.Lite.Tools
         public void ExecuteSize()
         {
             this.AppendLog(LogType.Use, LogSubType.Processing, AssistorLogType.LayerDescriptor_Size);
-            this.Handle(ScriptProvider.Execute(ScriptMethodType.LayerSize, this.GetPayload()));
+            this.Handle(ScriptProvider.Execute(ScriptMethodType.Size, this.GetPayload()));
         }
 
         /// <summary>
@@ -133,7 +133,7 @@ namespace MELVOLIN.Assistor.Lite.Tools
         public void ExecuteText()
         {
             this.AppendLog(LogType.Use, LogSubType.Processing, AssistorLogType.LayerDescriptor_Text);
-            this.Handle(ScriptProvider.Execute(ScriptMethodType.LayerText, this.GetPayload()));
+            this.Handle(ScriptProvider.Execute(ScriptMethodType.Text, this.GetPayload()));
         }
 
         /// <summary>
@@ -142,7 +142,7 @@ namespace MELVOLIN.Assistor.Lite.Tools
         public void ExecuteDistance()
         {
             this.AppendLog(LogType.Use, LogSubType.Processing, AssistorLogType.LayerDescriptor_Distance);
-            this.Handle(ScriptProvider.Execute(ScriptMethodType.LayerDistance, this.GetPayload()));
+            this.Handle(ScriptProvider.Execute(ScriptMethodType.Distance, this.GetPayload()));
         }
 
         /// <summary>
@@ -151,7 +151,7 @@ namespace MELVOLIN.Assistor.Lite.Tools
         public void ExecuteGuideBox()
         {
             this.AppendLog(LogType.Use, LogSubType.Processing, AssistorLogType.LayerDescriptor_GuideBox);
-            this.Handle(ScriptProvider.Execute(ScriptMethodType.LayerGuideBox, this.GetPayload()));
+            this.Handle(ScriptProvider.Execute(ScriptMethodType.GuideBox, this.GetPayload()));
         }
 
         /// <summary>
@@ -160,7 +160,7 @@ namespace MELVOLIN.Assistor.Lite.Tools
         public void ExecuteSnips()
         {
             this.AppendLog(LogType.Use, LogSubType.Processing, AssistorLogType.LayerDescriptor_Snips);
-            this.Handle(ScriptProvider.Execute(ScriptMethodType.LayerSnips, this.GetPayload()));
+            this.Handle(ScriptProvider.Execute(ScriptMethodType.Snips, this.GetPayload()));
         }
 
         /// <summary>
@@ -169,7 +169,7 @@ namespace MELVOLIN.Assistor.Lite.Tools
         public void ExecuteCapture()
         {
             this.AppendLog(LogType.Use, LogSubType.Processing, AssistorLogType.LayerDescriptor_Snips);
-            this.Handle(MELVOLIN.Common.Photoshop.Script.ScriptProvider.Execute(ScriptMethodType.LayerCapture, false, string.Empty, UnitType.Pixel));
+            this.Handle(MELVOLIN.Common.Photoshop.Script.ScriptProvider.Execute(ScriptMethodType.Capture, false, string.Empty, UnitType.Pixel));
         }
 
         /// <summary>
@@ -178,7 +178,7 @@ namespace MELVOLIN.Assistor.Lite.Tools
         public void ExecuteDescription()
         {
             this.AppendLog(LogType.Use, LogSubType.Processing, AssistorLogType.LayerDescriptor_Description);
-            ScriptResult result = ScriptProvider.Execute(ScriptMethodType.LayerDescription, this.GetPayload());
+            ScriptResult result = ScriptProvider.Execute(ScriptMethodType.Description, this.GetPayload());
             this.OnUpdateDescription(result);
         }
 

@@ -38,7 +38,6 @@ namespace MELVOLIN.Common.Input
             D2 = 0x32,
             D3 = 0x33,
             D4 = 0x34,
-            A = 0x41,
             E = 0x45,
             Q = 0x51,
             W = 0x57,
