@@ -62,10 +62,12 @@ namespace MELVOLIN.Tests
             var scripts = assembly.GetManifestResourceNames().Where(n => n.EndsWith(".jsx")).ToList();
             Assert.Contains("MELVOLIN.Common.Photoshop.Files.ps.jsx", scripts);
 
-            ScriptProvider.Initialize();
             // The private NotifyText writes the parameter file and answers the store's root, as Execute uses it.
             var notifyText = typeof(ScriptProvider).GetMethod("NotifyText", BindingFlags.NonPublic | BindingFlags.Static);
             var root = (string)notifyText.Invoke(null, new object[] { "count=3" });
+            foreach (var copied in Directory.GetFiles(root, "*.jsx")) File.Delete(copied);
+
+            ScriptProvider.Initialize();
 
             foreach (var resource in scripts)
             {

@@ -24,15 +24,33 @@ function selectedLayerDescriptors() {
     return result;
 }
 
-function describe(doc) {
-    var layers = selectedLayerDescriptors();
-    var left = Infinity, top = Infinity, right = -Infinity, bottom = -Infinity, effects = [];
+// The bounds in pixels of each selected layer.
+function selectedBounds() {
+    var layers = selectedLayerDescriptors(), result = [];
     for (var i = 0; i < layers.length; i++) {
         var bounds = layers[i].getObjectValue(stringIDToTypeID("bounds"));
-        left = Math.min(left, bounds.getUnitDoubleValue(stringIDToTypeID("left")));
-        top = Math.min(top, bounds.getUnitDoubleValue(stringIDToTypeID("top")));
-        right = Math.max(right, bounds.getUnitDoubleValue(stringIDToTypeID("right")));
-        bottom = Math.max(bottom, bounds.getUnitDoubleValue(stringIDToTypeID("bottom")));
+        result.push({ left: bounds.getUnitDoubleValue(stringIDToTypeID("left")), top: bounds.getUnitDoubleValue(stringIDToTypeID("top")),
+                      right: bounds.getUnitDoubleValue(stringIDToTypeID("right")), bottom: bounds.getUnitDoubleValue(stringIDToTypeID("bottom")) });
+    }
+    return result;
+}
+
+// The bounds that hold all the given bounds.
+function unionBounds(list) {
+    var result = { left: Infinity, top: Infinity, right: -Infinity, bottom: -Infinity };
+    for (var i = 0; i < list.length; i++) {
+        result.left = Math.min(result.left, list[i].left);
+        result.top = Math.min(result.top, list[i].top);
+        result.right = Math.max(result.right, list[i].right);
+        result.bottom = Math.max(result.bottom, list[i].bottom);
+    }
+    return result;
+}
+
+function describe(doc) {
+    var layers = selectedLayerDescriptors(), effects = [];
+    var bounds = unionBounds(selectedBounds());
+    for (var i = 0; i < layers.length; i++) {
         if (layers[i].hasKey(stringIDToTypeID("layerEffects"))) {
             var fx = layers[i].getObjectValue(stringIDToTypeID("layerEffects"));
             for (var j = 0; j < fx.count; j++) {
@@ -40,7 +58,7 @@ function describe(doc) {
             }
         }
     }
-    var result = { SelectedLayerCount: layers.length, X: left, Y: top, Width: right - left, Height: bottom - top,
+    var result = { SelectedLayerCount: layers.length, X: bounds.left, Y: bounds.top, Width: bounds.right - bounds.left, Height: bounds.bottom - bounds.top,
                    FontName: "", FontSize: "", LineHeight: "", FontColor: "", Effect: effects.join(", ") };
     var layer = doc.activeLayer;
     if (layers.length == 1 && layer.kind == LayerKind.TEXT) {
