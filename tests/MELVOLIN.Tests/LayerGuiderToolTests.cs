@@ -18,12 +18,19 @@ namespace MELVOLIN.Tests
         }
 
         [Fact]
-        public void ScriptsReceiveEachOptionByNameWithColoursAsRGB()
+        public void ScriptsReceiveTheSavedOptionsByNameWithColoursAsRGB()
         {
-            var tool = new LayerGuiderTool();
-            tool.Options.Color = LayerGuiderColor.Purple;
-            tool.Options.SnipsExportScale = SnipsExportScale.Twice;
+            // As the options view's Save leaves them: edited inside a scope that saves when disposed.
+            var options = new LayerGuiderOptions();
+            using (options.OpenScope())
+            {
+                options.Color = LayerGuiderColor.Purple;
+                options.SnipsExportScale = SnipsExportScale.Twice;
+            }
 
+            var tool = new LayerGuiderTool();
+            options.Reset();
+            options.Save();
             var payload = (Dictionary<string, object>)typeof(LayerGuiderTool).GetMethod("GetPayload", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tool, null);
             var lines = ScriptProvider.GetParameterString(payload);
 
