@@ -1,5 +1,8 @@
+using System.Collections;
 using System.ComponentModel;
+using System.Linq;
 using System.Reflection;
+using System.Resources;
 using MELVOLIN.Assistor.Lite;
 using MELVOLIN.Assistor.Lite.Tools;
 using MELVOLIN.Common.Framework;
@@ -56,6 +59,18 @@ namespace MELVOLIN.Tests
             });
 
             Assert.StartsWith("POST /LogService/OPEN_SESSION {", seen);
+        }
+
+        [Fact]
+        public void StartupPageIsCompiledWhereStartupUriFindsIt()
+        {
+            var assembly = typeof(AssistorLiteContextManager).Assembly;
+            using (var reader = new ResourceReader(assembly.GetManifestResourceStream("MELVOLIN.Assistor.Lite.g.resources")))
+            {
+                var names = reader.Cast<DictionaryEntry>().Select(entry => (string)entry.Key).ToList();
+                // App.xaml: StartupUri="MainWindow.xaml", resolved against the application root.
+                Assert.Contains("mainwindow.baml", names);
+            }
         }
 
         [Fact]

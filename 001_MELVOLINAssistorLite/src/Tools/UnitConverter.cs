@@ -208,7 +208,7 @@ namespace MELVOLIN.Assistor.Lite.Tools
 				return;
 			try
 			{
-				Color converted = (Color)ColorConverter.ConvertFromString("#" + Hex.Text);
+				Color converted = (Color)ColorConverter.ConvertFromString("#" + Hex.Text.TrimStart('#'));
 				SelectedColor = converted;
 			}
 			catch
