@@ -24,6 +24,31 @@ function selectedLayerDescriptors() {
     return result;
 }
 
+// The IDs of the selected layers.
+function selectedLayerIds() {
+    var layers = selectedLayerDescriptors(), ids = [];
+    for (var i = 0; i < layers.length; i++) ids.push(layers[i].getInteger(stringIDToTypeID("layerID")));
+    return ids;
+}
+
+// Selects the layers of the given IDs, and only them.
+function selectLayers(ids) {
+    for (var i = 0; i < ids.length; i++) {
+        var ref = new ActionReference();
+        ref.putIdentifier(charIDToTypeID("Lyr "), ids[i]);
+        var desc = new ActionDescriptor();
+        desc.putReference(charIDToTypeID("null"), ref);
+        if (i > 0) desc.putEnumerated(stringIDToTypeID("selectionModifier"), stringIDToTypeID("selectionModifierType"), stringIDToTypeID("addToSelection"));
+        executeAction(charIDToTypeID("slct"), desc, DialogModes.NO);
+    }
+}
+
+// A text size in pixels and points at the document's resolution (px = pt * resolution / 72).
+function textSize(doc, size) {
+    var px = size.type == "pt" ? size.value * doc.resolution / 72 : size.as("px");
+    return { px: px, pt: px * 72 / doc.resolution };
+}
+
 // The bounds in pixels of each selected layer.
 function selectedBounds() {
     var layers = selectedLayerDescriptors(), result = [];
@@ -64,8 +89,8 @@ function describe(doc) {
     if (layers.length == 1 && layer.kind == LayerKind.TEXT) {
         var text = layer.textItem;
         result.FontName = text.font;
-        result.FontSize = String(text.size.as("px")) + "px";
-        try { if (!text.useAutoLeading) result.LineHeight = String(text.leading.as("px")) + "px"; } catch (e) { }
+        result.FontSize = String(textSize(doc, text.size).px) + "px";
+        try { if (!text.useAutoLeading) result.LineHeight = String(textSize(doc, text.leading).px) + "px"; } catch (e) { }
         result.FontColor = "#" + text.color.rgb.hexValue;
     }
     return toJson(result);

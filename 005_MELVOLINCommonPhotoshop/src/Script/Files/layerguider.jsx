@@ -1,7 +1,8 @@
 // The Layer Guider's methods: Position, Size, Distance, Text, GuideBox and Snips. Each reads the
 // LayerGuiderOptions values by their property names (Color is an RGB colour, the others enum
 // member names), marks the selected layers on the active document in new layers, and answers the
-// description of the selection.
+// description of the selection. Each selects again, at its end, the layers that were selected
+// when it started, since the marks' new layers become the selected ones.
 
 var densities = { LDPI: 0.75, MDPI: 1, TVDPI: 1.33, HDPI: 1.5, XHDPI: 2, XXHDPI: 3, XXXHDPI: 4 };
 var antialiasing = { None: AntiAlias.NONE, Sharp: AntiAlias.SHARP, Crisp: AntiAlias.CRISP, Strong: AntiAlias.STRONG, Smooth: AntiAlias.SMOOTH };
@@ -58,19 +59,26 @@ function selection() {
     return unionBounds(bounds);
 }
 
+// The point of the bounds that Alignment names: Left/Center/Right, then Top/Middle/Bottom.
+function alignedPoint(b, alignment) {
+    var x = /^Center/.test(alignment) ? (b.left + b.right) / 2 : /^Right/.test(alignment) ? b.right : b.left;
+    var y = /Middle$/.test(alignment) ? (b.top + b.bottom) / 2 : /Bottom$/.test(alignment) ? b.bottom : b.top;
+    return { x: Math.round(x), y: Math.round(y) };
+}
+
 methods.Position = function (doc, p) {
-    var result = describe(doc), b = selection();
+    var result = describe(doc), c = alignedPoint(selection(), p.Alignment);
     if (p.PositionIndicator != "None") {
-        drawLine(doc, b.left - 8, b.top, b.left + 8, b.top, "Line", p);
-        drawLine(doc, b.left, b.top - 8, b.left, b.top + 8, "Line", p);
+        drawLine(doc, c.x - 8, c.y, c.x + 8, c.y, "Line", p);
+        drawLine(doc, c.x, c.y - 8, c.x, c.y + 8, "Line", p);
         if (p.PositionIndicator == "CrossWithEllipse") {
             doc.artLayers.add().name = "Guider mark";
-            doc.selection.select([[b.left - 4, b.top - 4], [b.left + 4, b.top - 4], [b.left + 4, b.top + 4], [b.left - 4, b.top + 4]]);
+            doc.selection.select([[c.x - 4, c.y - 4], [c.x + 4, c.y - 4], [c.x + 4, c.y + 4], [c.x - 4, c.y + 4]]);
             doc.selection.stroke(p.Color, 1);
             doc.selection.deselect();
         }
     }
-    addLabel(doc, "X: " + measure(b.left, p) + ", Y: " + measure(b.top, p), b.left + 4, b.top - 4, p);
+    addLabel(doc, "X: " + measure(c.x, p) + ", Y: " + measure(c.y, p), c.x + 4, c.y - 4, p);
     return result;
 };
 
@@ -112,7 +120,8 @@ methods.Text = function (doc, p) {
     var result = describe(doc), layer = doc.activeLayer, b = selection();
     if (layer.kind != LayerKind.TEXT) throw new Error("Select a text layer.");
     var item = layer.textItem;
-    var size = p.TypeUnit == "PX" ? Math.round(item.size.as("px")) + "px" : Math.round(item.size.as("pt")) + (p.TypeUnit == "PT" ? "pt" : "sp");
+    var sizes = textSize(doc, item.size);
+    var size = p.TypeUnit == "PX" ? Math.round(sizes.px) + "px" : Math.round(sizes.pt) + (p.TypeUnit == "PT" ? "pt" : "sp");
     addLabel(doc, item.font + " " + size + " " + colorText(item.color.rgb.hexValue, p), b.right + 8, b.top + 12, p);
     return result;
 };
@@ -143,3 +152,13 @@ methods.Snips = function (doc, p) {
     copy.close(SaveOptions.DONOTSAVECHANGES);
     return result;
 };
+
+(function () {
+    var names = ["Position", "Size", "Distance", "Text", "GuideBox", "Snips"];
+    for (var i = 0; i < names.length; i++) (function (name, method) {
+        methods[name] = function (doc, p) {
+            var ids = selectedLayerIds();
+            try { return method(doc, p); } finally { selectLayers(ids); }
+        };
+    })(names[i], methods[names[i]]);
+})();

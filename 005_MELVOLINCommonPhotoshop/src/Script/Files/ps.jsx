@@ -1,7 +1,8 @@
 // The dispatcher that ScriptProvider.Execute has Photoshop run. It reads the RootDir parameter
 // file beside it (key=value lines, then the #include lines naming script.result and
 // script.notify), loads the other .jsx files of this folder, runs methods[method] on the active
-// document, writes script.result and only then deletes script.notify.
+// document in pixels, whatever the user's rulers, writes script.result and only then deletes
+// script.notify.
 #target photoshop
 
 var methods = {};
@@ -55,7 +56,15 @@ function px(value) {
         }
         if (!methods[p.method]) throw new Error("Unknown method: " + p.method);
         if (app.documents.length == 0) throw new Error("No document is open.");
-        var value = methods[p.method](app.activeDocument, p);
+        var rulerUnits = app.preferences.rulerUnits, typeUnits = app.preferences.typeUnits;
+        app.preferences.rulerUnits = Units.PIXELS;
+        app.preferences.typeUnits = TypeUnits.PIXELS;
+        try {
+            var value = methods[p.method](app.activeDocument, p);
+        } finally {
+            app.preferences.rulerUnits = rulerUnits;
+            app.preferences.typeUnits = typeUnits;
+        }
         result.Result = value === undefined ? "" : String(value);
     } catch (e) {
         result.Success = false;
