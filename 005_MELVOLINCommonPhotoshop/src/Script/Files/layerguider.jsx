@@ -121,7 +121,7 @@ methods.Text = function (doc, p) {
     if (layer.kind != LayerKind.TEXT) throw new Error("Select a text layer.");
     var item = layer.textItem;
     var sizes = textSize(doc, item.size);
-    var size = p.TypeUnit == "PX" ? Math.round(sizes.px) + "px" : Math.round(sizes.pt) + (p.TypeUnit == "PT" ? "pt" : "sp");
+    var size = p.TypeUnit == "PX" ? Math.round(sizes.px) + "px" : Math.round(p.TypeUnit == "PT" ? sizes.pt : sizes.px / (densities[p.RulerUnit] || 1)) + (p.TypeUnit == "PT" ? "pt" : "sp");
     addLabel(doc, item.font + " " + size + " " + colorText(item.color.rgb.hexValue, p), b.right + 8, b.top + 12, p);
     return result;
 };
