@@ -87,6 +87,43 @@ namespace MELVOLIN.Tests
         }
 
         [Fact]
+        public void AFileThatCannotBeDownloadedFailsTheUpdate()
+        {
+            var context = new UpdateContext("AssistorPS", 3, 1);
+            var failed = false;
+            context.Fail += (s, e) => failed = true;
+
+            using (StartServer())
+            {
+                context.DownloadUpdateInformations();
+                File.Delete(Path.Combine(_latest, "sub", "b.dll"));
+                context.Start();
+            }
+
+            Assert.True(failed);
+            Assert.False(File.Exists(Path.Combine(_install, "sub", "b.dll")));
+        }
+
+        [Fact]
+        public void AFileThatCannotBeInstalledRestoresTheReplacedFilesAndFailsTheUpdate()
+        {
+            File.WriteAllText(Path.Combine(_install, "a.dll"), "old a");
+            File.WriteAllText(Path.Combine(_install, "sub"), "a file where the update needs a folder");
+            var context = new UpdateContext("AssistorPS", 3, 1);
+            var failed = false;
+            context.Fail += (s, e) => failed = true;
+
+            using (StartServer())
+            {
+                context.DownloadUpdateInformations();
+                context.Start();
+            }
+
+            Assert.True(failed);
+            Assert.Equal("old a", File.ReadAllText(Path.Combine(_install, "a.dll")));
+        }
+
+        [Fact]
         public void AFileNameOutsideTheInstallFolderFailsTheUpdate()
         {
             var context = new UpdateContext("AssistorPS", 3, 1);

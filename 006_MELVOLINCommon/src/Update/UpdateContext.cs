@@ -234,6 +234,8 @@ namespace MELVOLIN.Common.Update
                                 }
                                 catch (Exception)
                                 {
+                                    // The third failure fails the update.
+                                    if (j == 2) throw;
                                 }
                             }
                         }
@@ -334,7 +336,20 @@ namespace MELVOLIN.Common.Update
             else
             {
                 // combine files
-                MergeDirectory(this.TempDownloadDirectory, this.LocalDirectory);
+                try
+                {
+                    MergeDirectory(this.TempDownloadDirectory, this.LocalDirectory);
+                }
+                catch (Exception ex)
+                {
+                    // Puts back the files replaced before the failure. The restore copies in the same
+                    // order, so it stops at the file that could not be replaced, which is unchanged.
+                    try { MergeDirectory(this.TempBackupDirectory, this.LocalDirectory); }
+                    catch { }
+                    OnStateChanged(ex.Message);
+                    if (Fail != null) Fail(this, EventArgs.Empty);
+                    return;
+                }
 
                 if (Directory.Exists(TempBackupDirectory))
                     Directory.Delete(TempBackupDirectory, true);
