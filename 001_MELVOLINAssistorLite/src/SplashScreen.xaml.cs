@@ -80,9 +80,11 @@ namespace MELVOLIN.Assistor.Lite
                     sw.Elapsed.ToString(),
                     "");
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                // Any failure yields false, and Main then returns without running the application.
+                // Any failure is shown and yields false, and Main then returns without running the
+                // application.
+                ShowMessageBox(e.ToString(), "Exceptions", MessageBoxImage.Error);
                 return false;
             }
 

@@ -138,7 +138,7 @@ namespace MELVOLIN.Assistor.Lite.Tools
 							var filename = path + deficiencyType + ".png";
 							var bitmapEncoder = new PngBitmapEncoder();
 							bitmapEncoder.Frames.Add(BitmapFrame.Create(ApplySimulation(_originalSource, deficiencyType)));
-							using (var stream = File.OpenWrite(filename))
+							using (var stream = File.Create(filename))
 							{
 								bitmapEncoder.Save(stream);
 							}
@@ -200,7 +200,16 @@ namespace MELVOLIN.Assistor.Lite.Tools
 			if (filePaths != null)
 			{
 				var firstFilePath = filePaths.FirstOrDefault();
-				LoadSource(firstFilePath);
+				try
+				{
+					LoadSource(firstFilePath);
+				}
+				catch (Exception)
+				{
+					// A file that is no image leaves the control empty, as a failed open does.
+					_originalSource = null;
+					Source = null;
+				}
 			}
 		}
 

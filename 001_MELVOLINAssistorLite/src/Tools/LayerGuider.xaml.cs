@@ -100,13 +100,16 @@ namespace MELVOLIN.Assistor.Lite.Tools
             uint pid;
             Native.GetWindowThreadProcessId(hwnd, out pid);
 
-            var proc = System.Diagnostics.Process.GetProcessById((int)pid);
             // The editor's name is compared case-insensitively; this process's name is compared
             // exactly.
-            if (proc.ProcessName != System.Diagnostics.Process.GetCurrentProcess().ProcessName
-                && proc.ProcessName.ToLower() != "photoshop")
+            using (var proc = System.Diagnostics.Process.GetProcessById((int)pid))
+            using (var current = System.Diagnostics.Process.GetCurrentProcess())
+            {
+                if (proc.ProcessName != current.ProcessName
+                    && proc.ProcessName.ToLower() != "photoshop")
 
-                return;
+                    return;
+            }
 
             // The script run is queued, so this handler returns and marks the key handled without
             // waiting for the script.
@@ -158,7 +161,7 @@ namespace MELVOLIN.Assistor.Lite.Tools
         void Tool_ExecuteFail(object sender, ScriptResult e)
         {
             // Failures without an exception are silent.
-            if (e.Exception == null) return;
+            if (string.IsNullOrEmpty(e.Exception)) return;
             
             MELVOLIN.Common.Controls.MessageBox.Show(e.Exception, "Exception", MessageBoxButton.OK, MessageBoxImage.Warning);
             // Brings this window back to the front after the message box.

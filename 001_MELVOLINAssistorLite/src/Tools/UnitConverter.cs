@@ -244,7 +244,9 @@ namespace MELVOLIN.Assistor.Lite.Tools
 				Pixel.Text = LDPI.Text = MDPI.Text = TVDPI.Text = HDPI.Text = XHDPI.Text = XXHDPI.Text = Centimeter.Text = Inch.Text = Millimeter.Text = Pica.Text = Point.Text = string.Empty;
 				return;
 			}
-			var value = double.Parse(Input.Text);
+			// Text that is not a number yet, such as "-", leaves the results as they are.
+			double value;
+			if (!double.TryParse(Input.Text, out value)) return;
 			var sourceUnit = (UnitType)Unit.SelectedItem;
 			// Density units (ldpi to xxhdpi) are converted at 160 dpi. Pixels and print units use
 			// 96.

@@ -70,7 +70,7 @@ namespace MELVOLIN.Assistor.Lite.Tools
         private void Handle(ScriptResult result)
         {
             if (result == null) return;
-            if (result.Success == false && string.IsNullOrEmpty(result.Exception) == false)
+            if (result.Success == false)
             {
                 this.AppendLog(LogType.Fail, LogSubType.Processing, AssistorLogType.None, Resources.ExceptionReceived + result.Exception);
                 this.OnExecuteFail(result);
