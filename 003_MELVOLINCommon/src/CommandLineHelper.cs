@@ -17,13 +17,13 @@ namespace MELVOLIN.Common
 
                 process.Start();
 
-                // Input is closed only when some is given; with none, stdin stays open until the
-                // process exits.
+                // Input is closed once written, or at once when none is given, so a program that
+                // reads it sees its end.
                 if (!string.IsNullOrEmpty(input))
                 {
                     process.StandardInput.Write(input);
-                    process.StandardInput.Close();
                 }
+                process.StandardInput.Close();
 
                 // Output is read fully before WaitForExit so a child filling the pipe buffer
                 // cannot deadlock both sides.

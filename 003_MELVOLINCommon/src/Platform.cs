@@ -61,12 +61,15 @@ namespace MELVOLIN.Common
             
             if (platformType == PlatformType.Windows)
             {
-                var results = new ManagementObjectSearcher("SELECT * FROM Win32_OperatingSystem");
-                // Only the first Win32_OperatingSystem instance is used; with none, falls through
-                // to the version string.
-                foreach (ManagementObject os in results.Get())
+                using (var searcher = new ManagementObjectSearcher("SELECT * FROM Win32_OperatingSystem"))
+                using (var results = searcher.Get())
                 {
-                    return os["Caption"] as string;
+                    // Only the first Win32_OperatingSystem instance is used; with none, falls through
+                    // to the version string.
+                    foreach (ManagementObject os in results)
+                    {
+                        return os["Caption"] as string;
+                    }
                 }
             }
 

@@ -33,5 +33,12 @@ namespace MELVOLIN.Tests
             Assert.Equal(new byte[] { 10, 120, 230, 255 }, Apply(DeficiencyTypes.Normal, 10, 120, 230, 255));
             Assert.NotEqual(new byte[] { 10, 120, 230, 255 }, Apply(DeficiencyTypes.Protanomaly, 10, 120, 230, 255));
         }
+
+        [Fact]
+        public void DeficienciesKeepWhiteWithinTheGamut()
+        {
+            var pixels = Apply(DeficiencyTypes.Deuteranomaly, 255, 255, 255, 255);
+            Assert.All(new[] { pixels[0], pixels[1], pixels[2] }, channel => Assert.InRange(channel, 254, 255));
+        }
     }
 }

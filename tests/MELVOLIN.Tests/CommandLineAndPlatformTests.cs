@@ -10,6 +10,9 @@ namespace MELVOLIN.Tests
         {
             Assert.Equal("hello\n", CommandLineHelper.Execute("/bin/echo", "hello"));
             Assert.Equal("piped", CommandLineHelper.Execute("/bin/cat", string.Empty, "piped"));
+            var withoutInput = System.Threading.Tasks.Task.Run(() => CommandLineHelper.Execute("/bin/cat", string.Empty));
+            Assert.True(withoutInput.Wait(5000));
+            Assert.Equal(string.Empty, withoutInput.Result);
         }
 
         [Fact]

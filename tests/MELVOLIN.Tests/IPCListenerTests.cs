@@ -1,4 +1,5 @@
 using System;
+using System.IO.Pipes;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -51,16 +52,19 @@ namespace MELVOLIN.Tests
         public void AnswersARequestWithTheHandlersResponseOnLoopback()
         {
             var name = "test-" + Guid.NewGuid();
+            int port;
             using (var listener = Listen(name))
             {
                 listener.Received += data => Encoding.UTF8.GetBytes(Encoding.UTF8.GetString(data).ToUpper());
 
-                var response = Request(StoredPort(name), "hello");
+                port = StoredPort(name);
+                var response = Request(port, "hello");
 
                 Assert.False(response.Item1);
                 Assert.Equal("HELLO", response.Item2);
             }
             Assert.Equal(-1, StoredPort(name));
+            Assert.Throws<SocketException>(() => Request(port, "closed"));
         }
 
         [Fact]
@@ -75,8 +79,34 @@ namespace MELVOLIN.Tests
 
                 Assert.True(response.Item1);
                 Assert.Equal("refused", response.Item2);
-                Assert.Throws<Exception>(() => new IPCListener(name, true));
+                Assert.Throws<Exception>(() => new IPCListener(name));
+                using (new IPCListener(name, true))
+                {
+                    Assert.NotEqual(-1, StoredPort(name));
+                }
             }
+        }
+
+        [Fact]
+        public void ANamedPipeHandlerReadsFromTheConnectedClientAndDisposeFreesTheName()
+        {
+            var name = "test-" + Guid.NewGuid().ToString("N");
+            System.Threading.SynchronizationContext.SetSynchronizationContext(null);
+            var read = new System.Threading.Tasks.TaskCompletionSource<int>();
+            using (var receiver = new NamedPipeDataReceiver(name))
+            {
+                receiver.Received += stream => read.TrySetResult(stream.ReadByte());
+                receiver.Start();
+                using (var client = new NamedPipeClientStream(name))
+                {
+                    client.Connect(5000);
+                    client.WriteByte(7);
+                    client.Flush();
+                    Assert.True(read.Task.Wait(5000));
+                    Assert.Equal(7, read.Task.Result);
+                }
+            }
+            new NamedPipeDataReceiver(name).Dispose();
         }
     }
 }

@@ -32,6 +32,15 @@ namespace MELVOLIN.Tests
         }
 
         [Fact]
+        public void CookieWebClientPostsEveryPropertyAsText()
+        {
+            var seen = TestServer.Serve(request => "ok",
+                url => new MELVOLIN.Common.Net.CookieWebClient().UploadValues(url + "form", new { Name = "a b", Count = 3, On = true }));
+
+            Assert.Equal("POST /form Name=a+b&Count=3&On=True", seen);
+        }
+
+        [Fact]
         public void AFailedRequestGivesEmptyTextAndNoSession()
         {
             var service = new LogService { BaseUrl = "http://127.0.0.1:1/" };

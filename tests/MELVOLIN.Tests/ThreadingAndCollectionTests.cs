@@ -38,6 +38,13 @@ namespace MELVOLIN.Tests
             Assert.True(reader.Wait(5000));
             Assert.Equal(5, reader.Result);
             Assert.Equal(0, queue.Count);
+
+            queue.Enqueue(6);
+            queue.Clear();
+            var late = Task.Run(() => queue.Dequeue());
+            Assert.False(late.Wait(100));
+            queue.Enqueue(7);
+            Assert.Equal(7, late.Result);
         }
 
         [Fact]

@@ -43,14 +43,17 @@ namespace MELVOLIN.Common.Collection
         }
 
         /// <summary>
-        /// Clear leaves the semaphore count unchanged, so a later Dequeue can pass WaitOne on an
-        /// empty queue and throw.
+        /// Each item removed takes back its semaphore count, so a later Dequeue waits on the empty
+        /// queue. An item whose count a waiting Dequeue has already taken stays for it.
         /// </summary>
         public void Clear()
         {
             lock (_queue)
             {
-                _queue.Clear();
+                while (_queue.Count > 0 && _semaphore.WaitOne(0))
+                {
+                    _queue.Dequeue();
+                }
             }
         }
     }

@@ -21,7 +21,7 @@ namespace MELVOLIN.Common.IO
 
             //确保不会在已经占有IPC的情况下覆盖IPC资源(直接覆盖会造成无法通讯)
             //如果要覆盖IPC请先使用IPCSender发送一个唯一值标识身份，新IPCListener创建完成再放掉IPCSender
-            if (ipcNameOverWrite && ReadStoredPort(name) > 0)
+            if (!ipcNameOverWrite && ReadStoredPort(name) > 0)
             {
                 throw new Exception("IPC[" + name + "]has been used , you can't override it, see more");
             }
@@ -168,18 +168,26 @@ namespace MELVOLIN.Common.IO
             var serverSocket = (Socket)ar.AsyncState;
             try
             {
-                var handler = serverSocket.EndAccept(ar);
-                Task.Factory.StartNew(ReceiveData, handler);
+                try
+                {
+                    var handler = serverSocket.EndAccept(ar);
+                    Task.Factory.StartNew(ReceiveData, handler);
+                }
+                finally
+                {
+                    serverSocket.BeginAccept(AcceptCallback, serverSocket);
+                }
             }
-            finally
+            catch (ObjectDisposedException)
             {
-                serverSocket.BeginAccept(AcceptCallback, serverSocket);
+                // Dispose closed the socket: no further connection is accepted.
             }
         }
 
         public void Dispose()
         {
             SetIPCPort(-1);
+            _socket.Close();
         }
 
         private void ReceiveData(object state)

@@ -60,7 +60,7 @@ namespace MELVOLIN.Common.IO
                     _serverStream.WaitForConnection();
                     if (_dataReceived != null && _context != null)
                     {
-                        _context.Post(_threadData, null);
+                        _context.Send(_threadData, null);
                     }
                     _serverStream.Flush();
                     _serverStream.Disconnect();
@@ -98,6 +98,7 @@ namespace MELVOLIN.Common.IO
                 return;
             }
             Stop();
+            _serverStream.Dispose();
             _serverStream = null;
         }
 

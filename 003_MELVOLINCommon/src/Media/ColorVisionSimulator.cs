@@ -74,9 +74,9 @@ namespace MELVOLIN.Common.Media
                     g = g1;
                     b = b1;
 
-                    r2 = System.Math.Pow(r1, 2.2);
-                    g2 = System.Math.Pow(g1, 2.2);
-                    b2 = System.Math.Pow(b1, 2.2);
+                    r2 = System.Math.Pow(r1 / 255, 2.2);
+                    g2 = System.Math.Pow(g1 / 255, 2.2);
+                    b2 = System.Math.Pow(b1 / 255, 2.2);
 
 
                     x1 = r2 * 0.412424 + g2 * 0.357579 + b2 * 0.180464;
@@ -119,9 +119,9 @@ namespace MELVOLIN.Common.Media
                     yrv += maxNDM * nv;
                     ygv += maxNDM * dv;
                     ybv += maxNDM * mv;
-                    yrv = System.Math.Pow(yrv, 0.45454545454545453);
-                    ygv = System.Math.Pow(ygv, 0.45454545454545453);
-                    ybv = System.Math.Pow(ybv, 0.45454545454545453);
+                    yrv = 255 * System.Math.Pow(yrv, 0.45454545454545453);
+                    ygv = 255 * System.Math.Pow(ygv, 0.45454545454545453);
+                    ybv = 255 * System.Math.Pow(ybv, 0.45454545454545453);
                     yrv = r * (1 - av) + yrv * av;
                     ygv = g * (1 - av) + ygv * av;
                     ybv = b * (1 - av) + ybv * av;

@@ -91,9 +91,8 @@ namespace MELVOLIN.Common.Net
             var values = new System.Collections.Specialized.NameValueCollection();
             foreach (System.Reflection.PropertyInfo p in properties)
             {
-                // Values go through dynamic dispatch, so each property value reaches
-                // NameValueCollection.Add as its runtime type.
-                values.Add(p.Name, p.GetValue(data, null));
+                // Each value is sent as its text, whatever its type.
+                values.Add(p.Name, Convert.ToString(p.GetValue((object)data, null)));
             }
             return base.UploadValues(address, method, values);
         }

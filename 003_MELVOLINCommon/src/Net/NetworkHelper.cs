@@ -13,17 +13,19 @@ namespace MELVOLIN.Common.Net
         {
             try
             {
-                Ping myPing = new Ping();
-                string pingAddress = "8.8.8.8";
-                // Send blocks until a reply or the default timeout, so callers on a UI thread will
-                // wait that long when offline.
-                var pingReply = myPing.Send(IPAddress.Parse(pingAddress));
-
-                if (pingReply != null && pingReply.Status == IPStatus.Success)
+                using (Ping myPing = new Ping())
                 {
-                    return true;
+                    string pingAddress = "8.8.8.8";
+                    // Send blocks until a reply or the default timeout, so callers on a UI thread will
+                    // wait that long when offline.
+                    var pingReply = myPing.Send(IPAddress.Parse(pingAddress));
+
+                    if (pingReply != null && pingReply.Status == IPStatus.Success)
+                    {
+                        return true;
+                    }
+                    return false;
                 }
-                return false;
             }
             catch (System.Exception)
             {
