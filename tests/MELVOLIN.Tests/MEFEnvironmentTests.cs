@@ -71,5 +71,19 @@ namespace MELVOLIN.Tests
             Assert.Equal("second", types[typeof(SecondPart)].Name);
             Assert.Contains(typeof(UnorderedPart), MEFEnvironment.GetExportedTypes<ISamplePart>());
         }
+
+        [Fact]
+        public void RegistersEachDirectoryEvenWithTheSameSearchPattern()
+        {
+            var first = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "mef-" + Guid.NewGuid())).FullName;
+            var second = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "mef-" + Guid.NewGuid())).FullName;
+
+            MEFEnvironment.RegisterDirectory(first, "Sample.*.dll");
+            MEFEnvironment.RegisterDirectory(second, "Sample.*.dll");
+
+            var paths = MEFEnvironment.EnsureCatalog().Catalogs.OfType<System.ComponentModel.Composition.Hosting.DirectoryCatalog>().Select(c => c.FullPath).ToList();
+            Assert.Contains(first, paths);
+            Assert.Contains(second, paths);
+        }
     }
 }

@@ -29,6 +29,10 @@ namespace MELVOLIN.Tests
             Assert.Contains("\"license_id\":7", seen);
             Assert.Contains("\"device\":\"", seen);
             Assert.Equal(12, service.SessionId);
+
+            service.BaseUrl = "http://127.0.0.1:1/";
+            service.CloseSession();
+            Assert.False(service.IsSessionOpened);
         }
 
         [Fact]

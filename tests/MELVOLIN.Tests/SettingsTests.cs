@@ -8,7 +8,7 @@ namespace MELVOLIN.Tests
 {
     public class SampleSettings : SettingsBase
     {
-        public SampleSettings() : base(true)
+        public SampleSettings(bool autoLoad = true) : base(autoLoad)
         {
         }
 
@@ -17,6 +17,9 @@ namespace MELVOLIN.Tests
 
         [DefaultValue(3)]
         public int Count { get { return GetValue(() => Count); } set { SetValue(() => Count, value); } }
+
+        [DefaultValue(1.5)]
+        public double Scale { get { return GetValue(() => Scale); } set { SetValue(() => Scale, value); } }
     }
 
     public class SettingsTests
@@ -27,11 +30,13 @@ namespace MELVOLIN.Tests
             var settings = new SampleSettings();
             settings.Name = "saved";
             settings.Count = 7;
+            settings.Scale = 2.5;
             settings.Save();
 
             var loaded = new SampleSettings();
             Assert.Equal("saved", loaded.Name);
             Assert.Equal(7, loaded.Count);
+            Assert.Equal(2.5, loaded.Scale);
 
             loaded.Reset();
             loaded.Save();
@@ -64,6 +69,18 @@ namespace MELVOLIN.Tests
 
             Assert.Equal("x", settings.Name);
             Assert.Equal(3, settings.Count);
+            Assert.Equal(new[] { "Name" }, raised);
+        }
+
+        [Fact]
+        public void ChangesAreRaisedWithoutAutoLoad()
+        {
+            var settings = new SampleSettings(false);
+            var raised = new List<string>();
+            settings.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
+
+            settings.Name = "changed";
+
             Assert.Equal(new[] { "Name" }, raised);
         }
 

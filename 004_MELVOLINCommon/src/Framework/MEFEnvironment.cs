@@ -71,7 +71,7 @@ namespace MELVOLIN.Common.Framework
 
             var catalog = EnsureCatalog();
 
-            if (catalog.Catalogs.OfType<DirectoryCatalog>().Any(_ => _.SearchPattern == searchPattern) == false)
+            if (catalog.Catalogs.OfType<DirectoryCatalog>().Any(_ => _.SearchPattern == searchPattern && _.FullPath == Path.GetFullPath(extensionDirectory)) == false)
             {
                 catalog.Catalogs.Add(new DirectoryCatalog(extensionDirectory, searchPattern));
             }

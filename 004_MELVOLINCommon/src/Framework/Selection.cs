@@ -75,7 +75,7 @@ namespace MELVOLIN.Common.Framework
 
             _suspendOnCollectionChanged = false;
 
-            base.OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+            this.OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
 	}
 }

@@ -240,7 +240,7 @@ namespace MELVOLIN.Common.Framework
         int IList.Add(object value)
         {
             this.Add((T)value);
-            return 1;
+            return this.Count - 1;
         }
 
         void IList.Clear()
@@ -314,7 +314,7 @@ namespace MELVOLIN.Common.Framework
 
         bool ICollection.IsSynchronized
         {
-            get { return true; }
+            get { return false; }
         }
 
         object ICollection.SyncRoot

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Diagnostics;
 using System.Reflection;
@@ -16,6 +17,8 @@ namespace MELVOLIN.Common.Framework
         public UndoableElement()
         {
         }
+
+        private readonly Dictionary<string, NotifyCollectionChangedEventHandler> _collectionChangedHandlers = new Dictionary<string, NotifyCollectionChangedEventHandler>();
 
         /// <summary>
         /// Resolves this element's undo root through the undo service on every access; every
@@ -74,8 +77,8 @@ namespace MELVOLIN.Common.Framework
             // recorded as undo changes and raise a change notification for the property.
             if (typeof(INotifyCollectionChanged).IsAssignableFrom(pInfo.PropertyType))
             {
-                // A new delegate is built on each call, so the removal from the old collection
-                // below does not match the handler attached earlier.
+                // The handler attached to a collection is kept by property name, so that it is
+                // removed from that collection when the property gets another one.
                 NotifyCollectionChangedEventHandler collectionChangedEvent =
                     (sender, args) =>
                         {
@@ -87,12 +90,14 @@ namespace MELVOLIN.Common.Framework
                             OnRaisePropertyChanged(pInfo.Name);
                         };
 
-                if (oldValue != null && oldValue is INotifyCollectionChanged)
+                NotifyCollectionChangedEventHandler attachedEvent;
+                if (oldValue != null && oldValue is INotifyCollectionChanged && _collectionChangedHandlers.TryGetValue(pInfo.Name, out attachedEvent))
                 {
-                    ((INotifyCollectionChanged)oldValue).CollectionChanged -= collectionChangedEvent;
+                    ((INotifyCollectionChanged)oldValue).CollectionChanged -= attachedEvent;
                 }
                 if (newValue != null && newValue is INotifyCollectionChanged)
                 {
+                    _collectionChangedHandlers[pInfo.Name] = collectionChangedEvent;
                     ((INotifyCollectionChanged)newValue).CollectionChanged += collectionChangedEvent;
                 }
             }

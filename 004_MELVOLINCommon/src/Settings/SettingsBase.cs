@@ -44,6 +44,8 @@ namespace MELVOLIN.Common.Settings
 
             if (autoLoad)
                 Load();
+            else
+                _hasDefault = _hasChanged = true;
         }
 
         public static ISettingsSerializer DefaultSerializer
@@ -167,14 +169,18 @@ namespace MELVOLIN.Common.Settings
 
         /// <summary>
         /// Order of precedence: stored value, then the default when it is of type T, then
-        /// default(T). A stored value of another type makes the cast throw.
+        /// default(T). A stored value of another type, as JSON gives numbers, is converted to T.
         /// </summary>
         protected T GetValue<T>(Expression<Func<T>> expression)
         {
             MemberInfo memberInfo = GetMemberInfo(expression);
             DefaultValueAttribute attribute = memberInfo.GetAttribute<DefaultValueAttribute>(true);
             if(Values.TryGetValue(memberInfo.Name, out var value))
-                return (T)value;
+            {
+                if (value is T || value == null)
+                    return (T)value;
+                return (T)(typeof(T).IsEnum ? Enum.ToObject(typeof(T), value) : Convert.ChangeType(value, typeof(T), System.Globalization.CultureInfo.InvariantCulture));
+            }
             
             if (attribute != null && attribute.Value is T)
                 return (T)attribute.Value;

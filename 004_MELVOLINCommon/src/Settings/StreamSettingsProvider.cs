@@ -23,14 +23,21 @@ namespace MELVOLIN.Common.Settings
         {
             ISettingsSerializer serializer = settings.Serializer;
             Stream stream = OpenStream(settings);
-            // Reads the whole stream in one Read call; for a new empty file this gives zero bytes,
-            // which the serializer turns into an empty dictionary.
-            byte[] bufferData = new byte[stream.Length];
-            stream.Read(bufferData, 0, bufferData.Length);
-            IDictionary<string, object> result = serializer.Deserialize(bufferData);
-            if (CloseStreamWhenFinish)
+            IDictionary<string, object> result;
+            try
             {
-                stream.Dispose();
+                // Reads the whole stream in one Read call; for a new empty file this gives zero
+                // bytes, which the serializer turns into an empty dictionary.
+                byte[] bufferData = new byte[stream.Length];
+                stream.Read(bufferData, 0, bufferData.Length);
+                result = serializer.Deserialize(bufferData);
+            }
+            finally
+            {
+                if (CloseStreamWhenFinish)
+                {
+                    stream.Dispose();
+                }
             }
 
             // Load never returns null.
@@ -43,14 +50,20 @@ namespace MELVOLIN.Common.Settings
 
             ISettingsSerializer serializer = settings.Serializer;
             Stream stream = OpenStream(settings);
-            byte[] result = serializer.Serialize(values);
-            stream.Write(result, 0, result.Length);
-            // Truncates at the written end so that leftover bytes from a longer earlier payload do
-            // not remain.
-            stream.SetLength(stream.Position);
-            if (CloseStreamWhenFinish)
+            try
             {
-                stream.Dispose();
+                byte[] result = serializer.Serialize(values);
+                stream.Write(result, 0, result.Length);
+                // Truncates at the written end so that leftover bytes from a longer earlier payload
+                // do not remain.
+                stream.SetLength(stream.Position);
+            }
+            finally
+            {
+                if (CloseStreamWhenFinish)
+                {
+                    stream.Dispose();
+                }
             }
         }
 

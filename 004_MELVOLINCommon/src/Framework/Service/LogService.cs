@@ -91,6 +91,7 @@ namespace MELVOLIN.Common.Framework.Service
             }
 
             InvokeMethod(CreateCommand("CLOSE_SESSION", SessionId));
+            SessionId = -1;
         }
 
         public void AppendLog(LogType logType, LogSubType logSubType, int productLogType, string comment, string reserved)

@@ -80,6 +80,9 @@ namespace MELVOLIN.Common.Framework.Service
                 string content = (parameter is string ? parameter as string : ConvertToJson(parameter));
 
                 WebClient client = new WebClient();
+                // The client is released once its request completes.
+                client.UploadStringCompleted += (sender, e) => client.Dispose();
+                client.DownloadStringCompleted += (sender, e) => client.Dispose();
                 if (!string.IsNullOrEmpty(content))
                 {
                     client.Encoding = Encoding.UTF8;
