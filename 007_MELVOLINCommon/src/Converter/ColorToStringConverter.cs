@@ -44,7 +44,7 @@ namespace MELVOLIN.Common.Converter
                     return Colors.Black;
                 }
                                 
-                return (Color)ColorConverter.ConvertFromString("#" + colorvalue);
+                return (Color)ColorConverter.ConvertFromString("#" + colorvalue.TrimStart('#'));
             }
             catch
             {

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.ComponentModel;
 using System.Globalization;
+using System.Linq;
 using System.Windows.Data;
 
 namespace MELVOLIN.Common.Converter
@@ -24,9 +25,10 @@ namespace MELVOLIN.Common.Converter
                 return converted;
             }
             
-            // The parameter names the property to group by; each conversion adds another group
-            // description to the view.
-            converted.GroupDescriptions.Add(new PropertyGroupDescription(parameter.ToString()));
+            // The parameter names the property to group by; the view is grouped by it once, however
+            // often it is converted.
+            if (!converted.GroupDescriptions.OfType<PropertyGroupDescription>().Any(g => g.PropertyName == parameter.ToString()))
+                converted.GroupDescriptions.Add(new PropertyGroupDescription(parameter.ToString()));
 
             return converted;
         }

@@ -1,9 +1,10 @@
 using System;
 using System.Globalization;
+using System.Windows.Data;
 
 namespace MELVOLIN.Common.Converter
 {
-    public class LocalizedDateConverter : ValueConverter<DateTime, string>
+    public class LocalizedDateConverter : ValueConverter<DateTime, string>, IValueConverter
     {
         protected override string Convert(DateTime value, Type targetType, object parameter, CultureInfo culture)
         {
@@ -22,6 +23,18 @@ namespace MELVOLIN.Common.Converter
             DateTime.TryParse(value, out temp);
 
             return temp;
+        }
+
+        /// <summary>
+        /// Text that cannot be parsed leaves the source as it is instead of writing MinValue.
+        /// </summary>
+        object IValueConverter.ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            DateTime temp;
+            if (!DateTime.TryParse(value as string, out temp))
+                return Binding.DoNothing;
+
+            return ConvertBack((string)value, targetType, parameter, culture);
         }
     }
 }

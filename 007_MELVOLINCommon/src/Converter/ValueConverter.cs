@@ -23,8 +23,9 @@ namespace MELVOLIN.Common.Converter
             }
             catch (Exception)
             {
-                // Reached for failures in the cast and in the subclass Convert alike.
-                return GetConveterFallback((TIn)value);
+                // Reached for failures in the cast and in the subclass Convert alike; a value that
+                // is no TIn reaches the fallback as default(TIn).
+                return GetConveterFallback(value is TIn ? (TIn)value : default(TIn));
             }
         }
         
@@ -36,8 +37,9 @@ namespace MELVOLIN.Common.Converter
             }
             catch (Exception)
             {
-                // Reached for failures in the cast and in the subclass ConvertBack alike.
-                return GetConveterBackFallback((TOut)value);
+                // Reached for failures in the cast and in the subclass ConvertBack alike; a value that
+                // is no TOut reaches the fallback as default(TOut).
+                return GetConveterBackFallback(value is TOut ? (TOut)value : default(TOut));
             }
         }
 

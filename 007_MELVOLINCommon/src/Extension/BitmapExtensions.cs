@@ -140,7 +140,12 @@ namespace MELVOLIN.Common.Extension
                 encoder.Frames.Add(BitmapFrame.Create(bitmapSource));
                 encoder.Save(byteStream);
 
-                image = new Bitmap(byteStream);
+                // A bitmap read from a stream needs that stream for its lifetime, so a copy that
+                // owns its pixels is returned.
+                using (var decoded = new Bitmap(byteStream))
+                {
+                    image = new Bitmap(decoded);
+                }
             }
 
             return image;
@@ -211,16 +216,19 @@ namespace MELVOLIN.Common.Extension
                     {
                         var intPtr = new IntPtr(resizedImeData);
                         // A stride of width*4 matches unpadded 32bpp rows.
-                        var image = new Bitmap(lPTshopDIBWidth, lPTshopDIBHeight, lPTshopDIBWidth * 4,
-                                               PixelFormat.Format32bppArgb, intPtr);
+                        using (var image = new Bitmap(lPTshopDIBWidth, lPTshopDIBHeight, lPTshopDIBWidth * 4,
+                                               PixelFormat.Format32bppArgb, intPtr))
+                        {
+                            // Because the Adobe Photoshop DIBv5 photo format are upside down, we need to flip in order to show correctly
+                            image.RotateFlip(RotateFlipType.Rotate180FlipNone);
+                            // Rotate180 followed by FlipX equals a vertical flip alone: rows are
+                            // reversed top to bottom and columns keep their order.
+                            image.RotateFlip(RotateFlipType.RotateNoneFlipX);
 
-                        // Because the Adobe Photoshop DIBv5 photo format are upside down, we need to flip in order to show correctly
-                        image.RotateFlip(RotateFlipType.Rotate180FlipNone);
-                        // Rotate180 followed by FlipX equals a vertical flip alone: rows are
-                        // reversed top to bottom and columns keep their order.
-                        image.RotateFlip(RotateFlipType.RotateNoneFlipX);
-
-                        return image;
+                            // The image above reads the pinned array, so a copy that owns its
+                            // pixels is returned.
+                            return new Bitmap(image);
+                        }
                     }
                 }
             }
