@@ -9,7 +9,7 @@ namespace MELVOLIN.Common.Photoshop
     /// </summary>
     class TextEngineDictionary : TextEngineNode<Dictionary<string, TextEngineNodeBase>>, IEnumerable<KeyValuePair<string, TextEngineNodeBase>>
     {
-        private static readonly Regex nameRegex = new Regex(@"/\w+\s+", RegexOptions.Singleline);
+        private static readonly Regex nameRegex = new Regex(@"^(/\w+)\s+", RegexOptions.Singleline);
 
         public TextEngineDictionary(ref string text)
         {
@@ -19,13 +19,17 @@ namespace MELVOLIN.Common.Photoshop
             while (!hasError && text.Length > 0)
             {
                 var regexMatch = nameRegex.Match(text);
-                // Text that does not match a name is skipped without consuming anything, so the
-                // loop depends on the trim below to move on.
+                // Each pair must start with its name; anything else is a parse error, since
+                // nothing would be consumed and the loop would not move on.
                 if (regexMatch.Success)
                 {
                     text = text.Substring(regexMatch.Index + regexMatch.Length);
                     // A repeated key throws from Dictionary.Add.
                     this.Value.Add(regexMatch.Groups[1].Value.Substring(1), TextEngineNodeBase.Parse(ref text));
+                }
+                else
+                {
+                    throw new Exception("Text " + text + " is not supported dictionary parse errors");
                 }
 
                 text = text.TrimStart();

@@ -13,15 +13,14 @@ namespace MELVOLIN.Common.Photoshop
         {
         }
 
-        private static readonly Regex nameRegex = new Regex(@"/\w+\s+", RegexOptions.Singleline);
-        private static readonly Regex doubleRegex = new Regex(@"[\d\.]+", RegexOptions.Singleline);
+        private static readonly Regex nameRegex = new Regex(@"^(/\w+)\s+", RegexOptions.Singleline);
+        private static readonly Regex doubleRegex = new Regex(@"^(-?[\d\.]+)", RegexOptions.Singleline);
 
         public static TextEngineNodeBase Parse(ref string text)
         {
             text = text.TrimStart();
 
-            // Keywords are tested before names and numbers. The number regex would also match
-            // digits anywhere later in the text.
+            // Keywords are tested before names and numbers.
             if (text.StartsWith("true"))
             {
                 text = text.Substring(4);
@@ -69,13 +68,12 @@ namespace MELVOLIN.Common.Photoshop
                 return new TextEngineNullNode();
             }
 
-            // Numbers are the last fallback, and the regex is not anchored to the start of the
-            // text.
+            // Numbers are the last fallback; the number must start the text.
             var doubleMatch = doubleRegex.Match(text);
             if (doubleMatch.Success)
             {
                 text = text.Substring(doubleMatch.Index + doubleMatch.Length);
-                return new TextEngineNode<double>(double.Parse(doubleMatch.Groups[1].Value));
+                return new TextEngineNode<double>(double.Parse(doubleMatch.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture));
             }
 
             // Anything unmatched throws, naming the remaining text.

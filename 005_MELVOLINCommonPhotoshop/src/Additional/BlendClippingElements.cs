@@ -49,9 +49,9 @@ namespace MELVOLIN.Common.Photoshop.Additional
 		/// </summary>
 		public override Byte[] RawData
 		{
-			// Writes four bytes, not one: true gives 00 00 00 01 after the endian conversion, and
-			// the reader only looks at byte 0.
-			get { return (BitConverter.GetBytes(EndianConverter.ConvertEndian(this.enable ? 1 : 0))); }
+			// One boolean byte, the one the reader looks at, then three bytes of padding: true
+			// gives 01 00 00 00.
+			get { return new Byte[] { (Byte)(this.enable ? 1 : 0), 0, 0, 0 }; }
 		}
 	}
 }

@@ -57,9 +57,9 @@ namespace MELVOLIN.Common.Photoshop.Additional
 		/// </summary>
 		public override Byte[] RawData
 		{
-			// Writes a four-byte integer, so true serializes as 00 00 00 01 and false as four
-			// zeros, which is longer than the single byte read back.
-			get { return (BitConverter.GetBytes(EndianConverter.ConvertEndian(this.enable ? 1 : 0))); }
+			// One boolean byte, the one read back, then three bytes of padding: true serializes as
+			// 01 00 00 00.
+			get { return new Byte[] { (Byte)(this.enable ? 1 : 0), 0, 0, 0 }; }
 		}
 	}
 }

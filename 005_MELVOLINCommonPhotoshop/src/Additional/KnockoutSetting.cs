@@ -47,7 +47,8 @@ namespace MELVOLIN.Common.Photoshop.Additional
 		/// </summary>
 		public override Byte[] RawData
 		{
-			get { return (BitConverter.GetBytes(EndianConverter.ConvertEndian(this.enable ? 1 : 0))); }
+			// One boolean byte, the one read back, then three bytes of padding.
+			get { return new Byte[] { (Byte)(this.enable ? 1 : 0), 0, 0, 0 }; }
 		}
 	}
 }

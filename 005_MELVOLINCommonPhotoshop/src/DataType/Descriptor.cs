@@ -146,8 +146,8 @@ namespace MELVOLIN.Common.Photoshop.DataType
                     // 4 byte
                     var len = EndianConverter.ConvertEndian(reader.ReadInt32()) * 2;
                     // Length counts characters, so bytes are twice the count; an empty string
-                    // reads four bytes instead of none.
-                    item.Data = Encoding.BigEndianUnicode.GetString(ReadBlock(reader, len == 0 ? 4 : len));
+                    // has no bytes.
+                    item.Data = Encoding.BigEndianUnicode.GetString(ReadBlock(reader, len));
                 }
                 else if (item.Type == "enum") // enum((ansistring, ansistring)
                 {
@@ -168,14 +168,16 @@ namespace MELVOLIN.Common.Photoshop.DataType
                 }
                 else if (item.Type == "type" || item.Type == "GlbC")
                 {
-                    // The unit name and class ID are stored back to back without their length
-                    // prefixes, so the two parts cannot be separated later.
+                    // The unit name (a count of UTF-16 characters, then the characters) and class ID
+                    // are kept as stored, length prefixes included, so they can be written back.
                     using (BinaryWriter writer = new BinaryWriter(new MemoryStream()))
                     {
                         var uni = EndianConverter.ConvertEndian(reader.ReadInt32());
-                        writer.Write(ReadBlock(reader, uni));
+                        writer.Write(EndianConverter.ConvertEndian(uni));
+                        writer.Write(ReadBlock(reader, uni * 2));
 
                         int len = EndianConverter.ConvertEndian(reader.ReadInt32());
+                        writer.Write(EndianConverter.ConvertEndian(len));
                         writer.Write(ReadBlock(reader, len == 0 ? 4 : len));
 
                         item.Data = new byte[writer.BaseStream.Length];
@@ -329,6 +331,9 @@ namespace MELVOLIN.Common.Photoshop.DataType
                         throw new NotImplementedException("Type is not supported or wrong type." + Type);
                     case "type":
                         throw new NotImplementedException("Type is not supported or wrong type." + Type);
+                    case "GlbC": // class, as read
+                        writer.Write((byte[])Data);
+                        break;
                     case "alis":
                         var byteData = Data as byte[];
                         writer.Write(EndianConverter.ConvertEndian(byteData.Length));

@@ -63,10 +63,9 @@ namespace MELVOLIN.Common.Photoshop.DataType
         public override string ToString()
         {
             StringBuilder builder = new StringBuilder();
-            // Environment.NewLine is passed as an unused format argument, so no line break is
-            // appended.
-            builder.Append(string.Format(" ***** Font Information ***** {0}", FontFamily, Environment.NewLine));
-            builder.Append(string.Format("Font : {0}, Color : {1}", Size, FillColor.ToArgb()));
+            // The heading and the size line each end with a line break.
+            builder.Append(string.Format(" ***** Font Information ***** {0}{1}", FontFamily, Environment.NewLine));
+            builder.Append(string.Format("Font : {0}, Color : {1}{2}", Size, FillColor.ToArgb(), Environment.NewLine));
             // Style names are appended without separators, such as "BoldItalic".
             if (Bold)
                 builder.Append("Bold");
@@ -81,7 +80,7 @@ namespace MELVOLIN.Common.Photoshop.DataType
 
         /// <summary>
         /// Resolution is not compared, so fonts that differ only in resolution are equal.
-        /// GetHashCode is not overridden to match.
+        /// GetHashCode is built from the compared values to match.
         /// </summary>
         public override bool Equals(object obj)
         {
@@ -100,6 +99,12 @@ namespace MELVOLIN.Common.Photoshop.DataType
                 return true;
 
             return false;
+        }
+
+        public override int GetHashCode()
+        {
+            return (FontFamily ?? string.Empty).GetHashCode() ^ Size.GetHashCode() ^ FillColor.GetHashCode()
+                ^ (Bold ? 1 : 0) ^ (Italic ? 2 : 0) ^ (Strikethrough ? 4 : 0) ^ (Underline ? 8 : 0);
         }
     }
 }

@@ -303,12 +303,9 @@ namespace MELVOLIN.Common.Photoshop.DataType {
 
             int width = this.Width;
             int height = this.Height;
-            // When the mask has data, every channel is decoded at the mask's bitmap size instead
-            // of the layer bounds, so all channels share one length.
-            if (this.Mask.HasData) {
-                width = this.Mask.BitmapRight - this.Mask.BitmapLeft;
-                height = this.Mask.BitmapBottom - this.Mask.BitmapTop;
-            }
+            // The user mask has bounds of its own; every other channel has the layer's.
+            int maskWidth = this.Mask.BitmapRight - this.Mask.BitmapLeft;
+            int maskHeight = this.Mask.BitmapBottom - this.Mask.BitmapTop;
 
             foreach (var channel in this.Channels) {
                 switch (channel.ID) {
@@ -325,7 +322,7 @@ namespace MELVOLIN.Common.Photoshop.DataType {
                     alpha = DecodeImageData(channel.ImageData, width, height);
                     break;
                 case ChannelID.UserLayerMask:
-                    mask = DecodeImageData(channel.ImageData, width, height);
+                    mask = DecodeImageData(channel.ImageData, maskWidth, maskHeight);
                     break;
                 }
             }
@@ -338,9 +335,12 @@ namespace MELVOLIN.Common.Photoshop.DataType {
                 // always a multiple of four bytes wide.
                 for (int i = 0; i < width * height; i++, color++) {
                     // A zero mask pixel forces full transparency whatever the transparency channel
-                    // says. A missing transparency channel means opaque, and a missing colour
-                    // channel reads as 255.
-                    int a = mask != null && mask[i] == 0 ? 0 : (alpha != null ? alpha[i] : (byte)255);
+                    // says; outside its bounds the mask has its default colour. A missing
+                    // transparency channel means opaque, and a missing colour channel reads as 255.
+                    int maskX = this.Left + i % width - this.Mask.BitmapLeft;
+                    int maskY = this.Top + i / width - this.Mask.BitmapTop;
+                    byte maskValue = mask == null ? (byte)255 : maskX >= 0 && maskY >= 0 && maskX < maskWidth && maskY < maskHeight ? mask[maskY * maskWidth + maskX] : this.Mask.DefaultColor;
+                    int a = maskValue == 0 ? 0 : (alpha != null ? alpha[i] : (byte)255);
                     int r = red != null ? red[i] : (byte)255;
                     int g = green != null ? green[i] : (byte)255;
                     int b = blue != null ? blue[i] : (byte)255;
@@ -354,8 +354,9 @@ namespace MELVOLIN.Common.Photoshop.DataType {
         protected void SetImage(Bitmap bitmap, CompressionMethod method = CompressionMethod.RLE) {
             // Any other pixel format is redrawn into 32bpp ARGB so that each channel can be read
             // from the same layout.
+            Bitmap newBitmap = null;
             if (bitmap.PixelFormat != PixelFormat.Format32bppArgb) {
-                var newBitmap = new Bitmap(bitmap.Width, bitmap.Height, PixelFormat.Format32bppArgb);
+                newBitmap = new Bitmap(bitmap.Width, bitmap.Height, PixelFormat.Format32bppArgb);
                 using (Graphics g = Graphics.FromImage(newBitmap)) {
                     g.DrawImage(bitmap, new RectangleF(0, 0, bitmap.Width, bitmap.Height));
                 }
@@ -372,6 +373,10 @@ namespace MELVOLIN.Common.Photoshop.DataType {
             // The size comes from the bitmap while Left and Top stay where they are.
             this.Right = this.Left + bitmap.Width;
             this.Bottom = this.Top + bitmap.Height;
+
+            // The converted copy is released once its channels are taken.
+            if (newBitmap != null)
+                newBitmap.Dispose();
         }
         #endregion Pnblic methods
 
@@ -499,7 +504,8 @@ namespace MELVOLIN.Common.Photoshop.DataType {
                     if ((maxX < minX) || (maxY < minY))
                         return string.Empty;
 
-                    boundingBox = Rectangle.FromLTRB(minX, minY, maxX, maxY);
+                    // The right and bottom edges lie past the last opaque column and row.
+                    boundingBox = Rectangle.FromLTRB(minX, minY, maxX + 1, maxY + 1);
                 }
                 finally
                 {
@@ -513,16 +519,20 @@ namespace MELVOLIN.Common.Photoshop.DataType {
 
 
                 // Step 2: Convert bmp, hash it
-                Bitmap roi = new Bitmap(boundingBox.Width, boundingBox.Height);
-                Rectangle destRect = new Rectangle(0, 0, boundingBox.Width, boundingBox.Height);
+                byte[] rawImage;
+                using (Bitmap roi = new Bitmap(boundingBox.Width, boundingBox.Height))
+                {
+                    Rectangle destRect = new Rectangle(0, 0, boundingBox.Width, boundingBox.Height);
 
-                using (Graphics g = Graphics.FromImage(roi))
-                    g.DrawImage(image, destRect, boundingBox, GraphicsUnit.Pixel);
+                    using (Graphics g = Graphics.FromImage(roi))
+                        g.DrawImage(image, destRect, boundingBox, GraphicsUnit.Pixel);
 
-                ImageConverter converter = new ImageConverter();
-                // The hash covers the encoded bytes of the cropped image, not the raw pixels. Only
-                // the opaque area takes part, so position within the layer does not change it.
-                var rawImage = converter.ConvertTo(roi, typeof(byte[])) as byte[];
+                    ImageConverter converter = new ImageConverter();
+                    // The hash covers the encoded bytes of the cropped image, not the raw pixels.
+                    // Only the opaque area takes part, so position within the layer does not
+                    // change it.
+                    rawImage = converter.ConvertTo(roi, typeof(byte[])) as byte[];
+                }
 
                 if (rawImage == null)
                     return string.Empty;

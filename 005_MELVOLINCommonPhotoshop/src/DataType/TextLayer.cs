@@ -136,15 +136,14 @@ namespace MELVOLIN.Common.Photoshop.DataType
 					// it.
 					var region = graphics.MeasureCharacterRanges(text, font, new RectangleF(0f, 0f, 1000f, 1000f), stringFormat)[0];
 					bounds = region.GetBounds(graphics);
-					// The casts truncate rather than round. A bound of 120.7 by 41.9 gives a 120
-					// by 41 bitmap, so up to one pixel of glyph edge can fall outside on the right
-					// or bottom.
-					width = (int)bounds.Width;
-					height = (int)bounds.Height;
+					// The sizes round up, so a bound of 120.7 by 41.9 gives a 121 by 42 bitmap and
+					// no glyph edge falls outside on the right or bottom.
+					width = (int)System.Math.Ceiling(bounds.Width);
+					height = (int)System.Math.Ceiling(bounds.Height);
 					graphics.Dispose();
 				}
 			}
-			// The drawing bitmap takes the truncated measured size, and Bitmap throws
+			// The drawing bitmap takes the rounded-up measured size, and Bitmap throws
 			// ArgumentException when either side is zero. Empty text measures to zero, so text
 			// must measure at least one pixel wide and high.
 			using (var bitmap2 = new Bitmap(width, height))
@@ -157,10 +156,11 @@ namespace MELVOLIN.Common.Photoshop.DataType
 					// column 0. If bounds.X is 3, the text is drawn at x = -3. The vertical offset
 					// is kept at 0, so any space above the glyphs that the measurement includes
 					// stays in the bitmap.
-					graphics2.DrawString(text, font, new SolidBrush(color), -bounds.X, 0f, StringFormat.GenericDefault);
+					using (var brush = new SolidBrush(color))
+						graphics2.DrawString(text, font, brush, -bounds.X, 0f, StringFormat.GenericDefault);
 					graphics2.Dispose();
 				}
-				SetImage(bitmap2, CompressionMethod.RLE);
+				SetImage(bitmap2, method);
 			}
 			// The bitmap is placed at the origin, so Bottom and Right equal the measured height
 			// and width. The constructor reads Left and Bottom for the text transform after this

@@ -160,7 +160,9 @@ namespace MELVOLIN.Common.Photoshop.DataType
                 {
                     _AdditionalLayerInfo addinfo = _layerRecord.AdditionalInfo.FirstOrDefault(p => p.Key.SequenceEqual(Encoding.ASCII.GetBytes("lyid")));
 
-                    this._id = EndianConverter.ConvertEndian(BitConverter.ToInt32(addinfo.Data, 0));
+                    // A layer record without an ID entry keeps -1.
+                    if (addinfo != null)
+                        this._id = EndianConverter.ConvertEndian(BitConverter.ToInt32(addinfo.Data, 0));
                 }
 
                 return this._id;
@@ -316,8 +318,6 @@ namespace MELVOLIN.Common.Photoshop.DataType
             }
 
             int i, j;
-            Bitmap Bmp = new Bitmap(this.Position.Width, this.Position.Height, PixelFormat.Format32bppArgb);
-            BitmapData bmpdata = Bmp.LockBits(new Rectangle(0, 0, this.Position.Width, this.Position.Height), ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
             byte[] aData = null;
             byte[] rData = null;
             byte[] gData = null;
@@ -342,6 +342,10 @@ namespace MELVOLIN.Common.Photoshop.DataType
                 }
             }
 
+            // The bitmap is made once every channel has decoded, so a channel that fails to
+            // decode leaves no locked bitmap behind.
+            Bitmap Bmp = new Bitmap(this.Position.Width, this.Position.Height, PixelFormat.Format32bppArgb);
+            BitmapData bmpdata = Bmp.LockBits(new Rectangle(0, 0, this.Position.Width, this.Position.Height), ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
             int* ptr = (int*)(void*)bmpdata.Scan0;
 
             for (j = 0; j < this.Position.Width * this.Position.Height; j++)
@@ -519,7 +523,8 @@ namespace MELVOLIN.Common.Photoshop.DataType
                     return string.Empty;
                 }
 
-                rect = Rectangle.FromLTRB(minX, minY, maxX, maxY);
+                // The right and bottom edges lie past the last opaque column and row.
+                rect = Rectangle.FromLTRB(minX, minY, maxX + 1, maxY + 1);
             }
             finally
             {
@@ -534,15 +539,18 @@ namespace MELVOLIN.Common.Photoshop.DataType
                 return string.Empty;
             }
 
-            Bitmap newBitmap = new Bitmap(rect.Width, rect.Height);
-            Rectangle desRect = new Rectangle(0, 0, rect.Width, rect.Height);
-            using (Graphics g = Graphics.FromImage(newBitmap))
+            byte[] imgBuf;
+            using (Bitmap newBitmap = new Bitmap(rect.Width, rect.Height))
             {
-                g.DrawImage(bmp, desRect, rect, GraphicsUnit.Pixel);
-            }
+                Rectangle desRect = new Rectangle(0, 0, rect.Width, rect.Height);
+                using (Graphics g = Graphics.FromImage(newBitmap))
+                {
+                    g.DrawImage(bmp, desRect, rect, GraphicsUnit.Pixel);
+                }
 
-            var bmpConverter = new ImageConverter();
-            var imgBuf = (byte[])bmpConverter.ConvertTo(newBitmap, typeof(byte[]));
+                var bmpConverter = new ImageConverter();
+                imgBuf = (byte[])bmpConverter.ConvertTo(newBitmap, typeof(byte[]));
+            }
 
             if (imgBuf == null)
             {

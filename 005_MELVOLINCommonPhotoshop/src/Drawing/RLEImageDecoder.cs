@@ -65,6 +65,20 @@ namespace MELVOLIN.Common.Photoshop.Drawing
                         scan0++;
                     }
                 }
+                else if (header.ChannelCount >= 1)
+                {
+                    // Grayscale: the one colour channel gives red, green and blue alike, and a
+                    // second channel is the alpha.
+                    int* scan0 = (int*)bitmapData.Scan0;
+
+                    for (x = 0; x < totalPixel; x++)
+                    {
+                        var gray = datas[0, x];
+                        *scan0 = (header.ChannelCount == 2 ? datas[1, x] : 0xff) << 24 | gray << 16 | gray << 8 | gray;
+
+                        scan0++;
+                    }
+                }
 
                 bitmap.UnlockBits(bitmapData);
             }

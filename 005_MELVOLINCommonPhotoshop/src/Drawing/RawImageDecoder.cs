@@ -22,10 +22,21 @@ namespace MELVOLIN.Common.Photoshop.Drawing
             var bitmapData = image.LockBits(new Rectangle(0, 0, header.Width, header.Height),
                 ImageLockMode.WriteOnly, PixelFormat.Format24bppRgb);
 
-            var bufferSize = (long)Math.Abs(bitmapData.Stride) * header.Height;
-            var length = (int)Math.Min((long)data.Data.Length, bufferSize);
-
-            Marshal.Copy(data.Data, 0, bitmapData.Scan0, length);
+            // The data holds whole planes, red, then green, then blue; each bitmap row is
+            // interleaved as blue, green, red and copied at its stride.
+            var plane = header.Width * header.Height;
+            var row = new byte[header.Width * 3];
+            for (int y = 0; y < header.Height; y++)
+            {
+                for (int x = 0; x < header.Width; x++)
+                {
+                    int i = y * header.Width + x;
+                    row[x * 3] = data.Data[2 * plane + i];
+                    row[x * 3 + 1] = data.Data[plane + i];
+                    row[x * 3 + 2] = data.Data[i];
+                }
+                Marshal.Copy(row, 0, IntPtr.Add(bitmapData.Scan0, y * bitmapData.Stride), row.Length);
+            }
 
             image.UnlockBits(bitmapData);
 

@@ -95,9 +95,10 @@ namespace MELVOLIN.Common.Photoshop.IO
 			writer.Write(EndianConverter.ConvertEndian((short)resource.ID));
 			writer.Write(EndianConverter.ConvertEndian((short)resource.Name.Length));
 			writer.Write(Encoding.ASCII.GetBytes(resource.Name));
+			// The name is padded to an even length.
 			if (resource.Name.Length % 2 != 0)
 			{
-				writer.Seek(0, SeekOrigin.Current);
+				writer.Seek(1, SeekOrigin.Current);
 			}
 
 			writer.Write(EndianConverter.ConvertEndian(resource.Data.Length));
@@ -126,7 +127,7 @@ namespace MELVOLIN.Common.Photoshop.IO
 			}
 
 			long posNow = writer.BaseStream.Position;
-			writer.Seek(((int)(init - 4)), SeekOrigin.Begin);
+			writer.Seek(((int)(init - (doc.Version == Version.PSD ? 4 : 8))), SeekOrigin.Begin);
 			if (doc.Version == Version.PSD)
 			{
 				writer.Write(EndianConverter.ConvertEndian((int)(posNow - init)));
@@ -141,10 +142,13 @@ namespace MELVOLIN.Common.Photoshop.IO
 
 		private void WriteLayerInfo(PSDDocument doc, BinaryWriter writer)
 		{
-			// With no layers at all, the layer info is omitted entirely, including its length
-			// field.
+			// With no layers at all, the layer info is its length field alone, holding zero.
 			if (!doc.GetDescendants().Any())
 			{
+				if (doc.Version == Version.PSD)
+					writer.Write(0);
+				else
+					writer.Write(0L);
 				return;
 			}
 
@@ -183,7 +187,7 @@ namespace MELVOLIN.Common.Photoshop.IO
 
 			// Back-patches the reserved length with the padded size, then returns to the end of
 			// the section.
-			writer.Seek((int)(inits - 4), SeekOrigin.Begin);
+			writer.Seek((int)(inits - (doc.Version == Version.PSD ? 4 : 8)), SeekOrigin.Begin);
 			if (doc.Version == Version.PSD)
 			{
 				writer.Write(EndianConverter.ConvertEndian((int)(posNow - inits)));

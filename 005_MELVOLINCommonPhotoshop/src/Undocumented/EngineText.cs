@@ -65,7 +65,13 @@ namespace MELVOLIN.Common.Photoshop.Undocumented
                     //unicode指示のByte出力
                     bw.Write(new byte[] { 0xFE, 0xFF });
                     //文字列出力
-                    bw.Write(System.Text.Encoding.BigEndianUnicode.GetBytes(item));
+                    // A byte that reads as '(', ')' or '\' is escaped with a backslash.
+                    foreach (var b in System.Text.Encoding.BigEndianUnicode.GetBytes(item))
+                    {
+                        if (b == (byte)'(' || b == (byte)')' || b == (byte)'\\')
+                            bw.Write((byte)'\\');
+                        bw.Write(b);
+                    }
                     //)を出力
                     bw.Write(_eot);
                 }
