@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using System.Diagnostics;
 using System.Reflection;
 using MELVOLIN.Common.Framework.Undo;
 
@@ -102,9 +101,7 @@ namespace MELVOLIN.Common.Framework
                 }
             }
 
-            // The change factory is only notified while a debugger is attached.
-            if (Debugger.IsAttached)
-                DefaultChangeFactory.OnChanging(this, pInfo.Name, oldValue, newValue);
+            DefaultChangeFactory.OnChanging(this, pInfo.Name, oldValue, newValue);
         }
 
         /// <summary>
