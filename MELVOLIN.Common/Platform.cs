@@ -44,19 +44,19 @@ namespace MELVOLIN.Common
             var platformType = RunningPlatform;
             if (platformType == PlatformType.Mac)
             {
-                string mosbit = CommandLineHelper.Execute("system_profiler SPSoftwareDataType", string.Empty, null);
-                var lines = mosbit.Split('\n');
-                var mosb = new StringBuilder();
+                string softwareProfile = CommandLineHelper.Execute("system_profiler SPSoftwareDataType", string.Empty, null);
+                var lines = softwareProfile.Split('\n');
+                var versionBuilder = new StringBuilder();
                 foreach (var line in lines)
                 {
                     if (line.Contains("System Version"))
                     {
                         // Keeps the text after the first tab and appends "||", so two matching
                         // lines give "a||b||".
-                        mosb.Append(line.Substring(line.IndexOf('\t') + 1) + "||");
+                        versionBuilder.Append(line.Substring(line.IndexOf('\t') + 1) + "||");
                     }
                 }
-                return mosb.ToString();
+                return versionBuilder.ToString();
             }
             
             if (platformType == PlatformType.Windows)

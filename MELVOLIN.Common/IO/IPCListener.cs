@@ -215,18 +215,18 @@ namespace MELVOLIN.Common.IO
                 handler.Dispose();
                 return;
             }
-            var success = false;
+            var failed = false;
             sendContext.responseBytes = null;
 
             if (this._dataReceived != null)
             {
                 try
                 {
-                    this._context.Send(sendContext.fk, buffer);
+                    this._context.Send(sendContext.InvokeReceived, buffer);
                 }
                 catch (Exception ex)
                 {
-                    success = true;
+                    failed = true;
                     sendContext.responseBytes = System.Text.Encoding.UTF8.GetBytes(ex.Message);
                 }
             }
@@ -234,7 +234,7 @@ namespace MELVOLIN.Common.IO
             {
                 sendContext.responseBytes = new byte[0];
             }
-            handler.Send(BitConverter.GetBytes(success));
+            handler.Send(BitConverter.GetBytes(failed));
             handler.Send(BitConverter.GetBytes(sendContext.responseBytes.Length));
             handler.BeginSend(sendContext.responseBytes, 0, sendContext.responseBytes.Length, SocketFlags.None, EndSend, handler);
         }

@@ -6,7 +6,7 @@ namespace MELVOLIN.Common.IO
 {
     public class NamedPipeDataReceiver : IDisposable
     {
-        private Thread _thead;
+        private Thread _thread;
 
         private NamedPipeServerStream _serverStream;
 
@@ -60,7 +60,7 @@ namespace MELVOLIN.Common.IO
                     _serverStream.WaitForConnection();
                     if (_dataReceived != null && _context != null)
                     {
-                        _context.Send(_threadData, null);
+                        _context.Send(InvokeReceived, null);
                     }
                     _serverStream.Flush();
                     _serverStream.Disconnect();
@@ -73,22 +73,22 @@ namespace MELVOLIN.Common.IO
 
         public void Start()
         {
-            if (_thead != null)
+            if (_thread != null)
             {
                 return;
             }
-            _thead = new Thread(ServerThread) { IsBackground = true };
-            _thead.Start();
+            _thread = new Thread(ServerThread) { IsBackground = true };
+            _thread.Start();
         }
 
         public void Stop()
         {
-            if (_thead == null)
+            if (_thread == null)
             {
                 return;
             }
-            _thead.Abort();
-            _thead = null;
+            _thread.Abort();
+            _thread = null;
         }
 
         public void Dispose()
@@ -102,7 +102,7 @@ namespace MELVOLIN.Common.IO
             _serverStream = null;
         }
 
-        private void _threadData(object state)
+        private void InvokeReceived(object state)
         {
             _dataReceived(_serverStream);
         }

@@ -12,7 +12,7 @@ namespace MELVOLIN.Common.Interop
         public static extern int MemoryCopy(nint dest, nint src, int size);
 
         [DllImport("kernel32", SetLastError = true, CharSet = CharSet.Unicode)]
-        private static extern nint LoadLibrary(string librayName);
+        private static extern nint LoadLibrary(string libraryName);
 
         /// <summary>
         /// Runs before the first MemoryCopy call, so a missing file fails here and the caller sees

@@ -8,7 +8,7 @@ namespace MELVOLIN.Common.IO
             /// Runs on the listener's synchronization context: hands the request to the Received
             /// handlers and keeps their answer as the response.
             /// </summary>
-            public void fk(object state)
+            public void InvokeReceived(object state)
             {
                 responseBytes = owner._dataReceived((byte[])state) ?? new byte[0];
             }
