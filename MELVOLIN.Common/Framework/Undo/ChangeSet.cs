@@ -55,12 +55,12 @@ namespace MELVOLIN.Common.Framework.Undo
             if (undoRoot.ConsolidateChangesForSameInstance)
             {
                 // We only input the latest set of the changes.
-                var change2 = changes.FirstOrDefault(c => object.Equals(c.ChangeKey, change.ChangeKey));
+                var earlierChange = changes.FirstOrDefault(c => object.Equals(c.ChangeKey, change.ChangeKey));
                 // The new change is folded into the earlier one with the same key and is not added
                 // itself. The earlier change keeps its place in the order.
-                if (change2 != null)
+                if (earlierChange != null)
                 {
-                    change2.MergeWith(change);
+                    earlierChange.MergeWith(change);
                     return;
                 }
                 changes.Add(change);

@@ -10,7 +10,7 @@ namespace MELVOLIN.Common.Settings
     public class SettingsScope : IDisposable
     {
         private readonly SettingsBase _settings;
-        private readonly MemorySettingsProvider _handleProvider;
+        private readonly MemorySettingsProvider _snapshotProvider;
         private bool _isCanceled;
         private bool _saveWhenFinished;
 
@@ -18,8 +18,8 @@ namespace MELVOLIN.Common.Settings
         {
             _settings = settings;
             SaveWhenFinished = saveWhenFinished;
-            _handleProvider = new MemorySettingsProvider();
-            _handleProvider.Save(settings, settings.Values);
+            _snapshotProvider = new MemorySettingsProvider();
+            _snapshotProvider.Save(settings, settings.Values);
         }
 
         public bool IsCanceled
@@ -41,14 +41,14 @@ namespace MELVOLIN.Common.Settings
             _settings.SettingsScope = null;
             if (IsCanceled)
             {
-                IDictionary<string, object> result = _handleProvider.Load(_settings);
+                IDictionary<string, object> result = _snapshotProvider.Load(_settings);
                 _settings.Load(result);
             }
             else if(SaveWhenFinished)
             {
                 _settings.Save();
             }
-            _handleProvider.Dispose();
+            _snapshotProvider.Dispose();
         }
 
 
