@@ -144,11 +144,11 @@ namespace MELVOLIN.Common.Photoshop.Script
                 var rootDir = isoStore.GetRootDir();
                 if (Platform.RunningPlatform == PlatformType.Mac)
                 {
-                    captureFile = Path.GetFullPath(rootDir + @"/script.capture");
+                    captureFile = Path.GetFullPath(rootDir + "/" + ScriptProvider.CaptureFileName);
                 }
                 else
                 {
-                    captureFile = Path.GetFullPath(rootDir + @"\script.capture").Replace("\\", "/");
+                    captureFile = Path.GetFullPath(rootDir + @"\" + ScriptProvider.CaptureFileName).Replace("\\", "/");
                 }
             }
 
@@ -264,8 +264,6 @@ namespace MELVOLIN.Common.Photoshop.Script
                 // filters on that single name.
                 using (var watcher = new FileSystemWatcher(rootDir, ScriptProvider.NotifyFileName))
                 {
-                    var stopwatch = Stopwatch.StartNew();
-
                     // Execute script by Photoshop.
                     if (Platform.RunningPlatform == PlatformType.Mac)
                     {
@@ -304,7 +302,6 @@ namespace MELVOLIN.Common.Photoshop.Script
                         throw new TimeoutException();
                     }
 
-                    stopwatch.Stop();
                     // The result file is read only after the notify file is gone, since that
                     // deletion marks the result as complete.
                     output = File.ReadAllText(Path.Combine(rootDir, ScriptProvider.ResultFileName));
@@ -476,18 +473,18 @@ namespace MELVOLIN.Common.Photoshop.Script
                     }
                     else
                     {
-                        resultPath = Path.GetFullPath(rootDir + @"\script.result").Replace("\\", "/");
-                        notifyPath = Path.GetFullPath(rootDir + @"\script.notify").Replace("\\", "/");
+                        resultPath = Path.GetFullPath(rootDir + @"\" + ScriptProvider.ResultFileName).Replace("\\", "/");
+                        notifyPath = Path.GetFullPath(rootDir + @"\" + ScriptProvider.NotifyFileName).Replace("\\", "/");
                     }
 
                     // Clear notification file.
-                    if (isoStore.FileExists("script.notify"))
+                    if (isoStore.FileExists(ScriptProvider.NotifyFileName))
                     {
-                        isoStore.DeleteFile("script.notify");
+                        isoStore.DeleteFile(ScriptProvider.NotifyFileName);
                     }
 
                     // Create the notification file.
-                    using (isoStore.OpenFile(@"script.notify", FileMode.CreateNew))
+                    using (isoStore.OpenFile(ScriptProvider.NotifyFileName, FileMode.CreateNew))
                     {
                     }
 
@@ -524,7 +521,7 @@ namespace MELVOLIN.Common.Photoshop.Script
                 });
 
                 var executingAssembly = Assembly.GetExecutingAssembly();
-                var resNames = Assembly.GetExecutingAssembly().GetManifestResourceNames();
+                var resNames = executingAssembly.GetManifestResourceNames();
 
                 // This throws only when the assembly has no resources at all, even if none of them
                 // is a .jsx.
