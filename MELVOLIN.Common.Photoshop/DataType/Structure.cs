@@ -409,7 +409,7 @@ namespace MELVOLIN.Common.Photoshop.DataType
     struct _TypeToolObjectSetting
     {
         public short Version;
-        public Transform Transfrom;
+        public Transform Transform;
         public short TextVersion;
         public Int32 TextDescriptorVersion;
         public Descriptor TextData;
@@ -433,9 +433,9 @@ namespace MELVOLIN.Common.Photoshop.DataType
             {
                 foreach (var item in this.ChildLayers)
                 {
-                    foreach (var child2 in this.YieldLayers(item))
+                    foreach (var descendant in this.YieldLayers(item))
                     {
-                        yield return child2;
+                        yield return descendant;
                     }
                 }
             }
@@ -449,9 +449,9 @@ namespace MELVOLIN.Common.Photoshop.DataType
             yield return layer;
             foreach (var item in layer.ChildLayers)
             {
-                foreach (var child2 in this.YieldLayers(item))
+                foreach (var descendant in this.YieldLayers(item))
                 {
-                    yield return child2;
+                    yield return descendant;
                 }
             }
         }

@@ -19,9 +19,9 @@ namespace MELVOLIN.Common.Photoshop.DataType
 			// The image must be set before the transform below is built, because TX and TY are
 			// read from Left and Bottom, which SetImage fills in.
 			SetImage(text, font, color, resolution, method);
-			Descriptor descriptor;
-			Descriptor descriptor2;
-			descriptor = new Descriptor
+			Descriptor warpDescriptor;
+			Descriptor textDescriptor;
+			warpDescriptor = new Descriptor
 			{
 				ClassID = "aktv",
 				Items =
@@ -33,7 +33,7 @@ namespace MELVOLIN.Common.Photoshop.DataType
 					new DescriptorItem("fillGradientJitter", "enum", new EnumData("ourt", "canvasTransparent"))
 				}
 			};
-			descriptor2 = new Descriptor
+			textDescriptor = new Descriptor
 			{
 				ClassID = "txt ",
 				Items =
@@ -54,7 +54,7 @@ namespace MELVOLIN.Common.Photoshop.DataType
 					TY = Bottom,
 					XX = 1.0
 				},
-				descriptor2, descriptor, 0.0, 0.0, 0.0, 0.0);
+				textDescriptor, warpDescriptor, 0.0, 0.0, 0.0, 0.0);
 			AdditionalInfos.Add(typeToolObjectSetting);
 		}
 
@@ -80,7 +80,7 @@ namespace MELVOLIN.Common.Photoshop.DataType
 				if (typeToolObjectSetting != null)
 				{
 					// TX follows the left edge, matching the constructor, which sets it from Left.
-					typeToolObjectSetting.Transfrom.TX = value;
+					typeToolObjectSetting.Transform.TX = value;
 				}
 			}
 		}
@@ -100,7 +100,7 @@ namespace MELVOLIN.Common.Photoshop.DataType
 					// This keeps TY on the bottom edge, as the constructor set it. With Y = 10 and
 					// Height = 40, TY becomes 50. Height is read after base.Y is assigned, so it
 					// must already reflect the new bounds.
-					typeToolObjectSetting.Transfrom.TY = value + Height;
+					typeToolObjectSetting.Transform.TY = value + Height;
 				}
 			}
 		}
@@ -146,21 +146,21 @@ namespace MELVOLIN.Common.Photoshop.DataType
 			// The drawing bitmap takes the rounded-up measured size, and Bitmap throws
 			// ArgumentException when either side is zero. Empty text measures to zero, so text
 			// must measure at least one pixel wide and high.
-			using (var bitmap2 = new Bitmap(width, height))
+			using (var textBitmap = new Bitmap(width, height))
 			{
-				bitmap2.SetResolution(resolution, resolution);
-				using (var graphics2 = Graphics.FromImage(bitmap2))
+				textBitmap.SetResolution(resolution, resolution);
+				using (var textGraphics = Graphics.FromImage(textBitmap))
 				{
-					graphics2.TextRenderingHint = TextRenderingHint.SingleBitPerPixelGridFit;
+					textGraphics.TextRenderingHint = TextRenderingHint.SingleBitPerPixelGridFit;
 					// Drawing at -bounds.X shifts the text so the measured left edge lands on
 					// column 0. If bounds.X is 3, the text is drawn at x = -3. The vertical offset
 					// is kept at 0, so any space above the glyphs that the measurement includes
 					// stays in the bitmap.
 					using (var brush = new SolidBrush(color))
-						graphics2.DrawString(text, font, brush, -bounds.X, 0f, StringFormat.GenericDefault);
-					graphics2.Dispose();
+						textGraphics.DrawString(text, font, brush, -bounds.X, 0f, StringFormat.GenericDefault);
+					textGraphics.Dispose();
 				}
-				SetImage(bitmap2, method);
+				SetImage(textBitmap, method);
 			}
 			// The bitmap is placed at the origin, so Bottom and Right equal the measured height
 			// and width. The constructor reads Left and Bottom for the text transform after this
@@ -194,22 +194,17 @@ namespace MELVOLIN.Common.Photoshop.DataType
 		private EngineNode GetTextPaint(string text, float size, Color color)
 		{
 			var engineNode = new EngineNode("TextPaint");
-			var key = "Values";
 			var engineText = new EngineText("StrVl", new[] { string.Format("text{0}", text) });
-			var engineNode2 = new EngineNode(key, engineText);
-			var engineNode3 = GetTextKey(text);
-			var engineNode4 = GetFontKey(text, size, color);
-			var engineNode5 = GetTmTrKey();
-			var value = "PerZstEx";
-			var array = new[] { 4 };
-			var engineInt = new EngineInt32(value, array);
-			var value2 = "AntiAlias";
-			var array2 = new[] { true };
-			var engineBool = new EngineBool(value2, array2);
-			engineNode.Add(engineNode2);
-			engineNode.Add(engineNode3);
-			engineNode.Add(engineNode4);
-			engineNode.Add(engineNode5);
+			var valuesNode = new EngineNode("Values", engineText);
+			var textKey = GetTextKey(text);
+			var fontKey = GetFontKey(text, size, color);
+			var tmTrKey = GetTmTrKey();
+			var engineInt = new EngineInt32("PerZstEx", new[] { 4 });
+			var engineBool = new EngineBool("AntiAlias", new[] { true });
+			engineNode.Add(valuesNode);
+			engineNode.Add(textKey);
+			engineNode.Add(fontKey);
+			engineNode.Add(tmTrKey);
 			engineNode.Add(engineInt);
 			engineNode.Add(engineBool);
 			engineNode.Add(GetPaintValues());
@@ -219,74 +214,74 @@ namespace MELVOLIN.Common.Photoshop.DataType
 		private EngineNode GetTextKey(string text)
 		{
 			var engineNode = new EngineNode("Ornt");
-			var engineNode2 = new EngineNode("Styl");
-			var engineNode3 = new EngineNode("Style");
+			var stylNode = new EngineNode("Styl");
+			var styleNode = new EngineNode("Style");
 			var engineInt = new EngineInt32("Scrp", new int[1]);
-			var engineNode4 = new EngineNode("Font");
-			engineNode3.Add(engineInt);
-			engineNode3.Add(engineNode4);
-			var engineNode5 = new EngineNode("Txbr", new IEngineValue[]
+			var fontNode = new EngineNode("Font");
+			styleNode.Add(engineInt);
+			styleNode.Add(fontNode);
+			var txbrNode = new EngineNode("Txbr", new IEngineValue[]
 			{
 				new EngineFloat("DstO", new[] { 1f, 0f, 1f }),
 				new EngineFloat("DstN", new float[2])
 			});
-			engineNode2.Add(engineNode3);
-			engineNode2.Add(engineNode5);
+			stylNode.Add(styleNode);
+			stylNode.Add(txbrNode);
 
-			var engineArray = new EngineArray("TextRanges");
-			var engineNode6 = new EngineNode("Style");
-			engineNode6.Value.Add(new EngineInt32("Scrp", new int[1]));
-			var engineNode7 = new EngineNode("Font");
-			engineNode7.Value.Add(new EngineInt32("Prrp", new int[1]));
-			engineNode7.Value.Add(new EngineFloat("Rlin", new float[1]));
-			engineNode7.Value.Add(new EngineFloat("RPtP", new float[1]));
-			engineNode7.Value.Add(new EngineFloat("0322", new float[1]));
-			engineNode7.Value.Add(new EngineFloat("lsG2", new float[1]));
-			engineNode7.Value.Add(new EngineFloat("020S", new float[1]));
-			engineNode7.Value.Add(new EngineBool("020T", new[] { true }));
-			engineNode7.Value.Add(new EngineInt32("Vrsn", new[] { 6 }));
-			engineNode7.Value.Add(new EngineInt32("0316", new[] { 2 }));
-			engineNode7.Value.Add(new EngineInt32("0318", new[] { 2 }));
-			engineNode7.Value.Add(new EngineInt32("0319", new[] { 8 }));
-			engineNode7.Value.Add(new EngineFloat("Sz  ", new[] { 36f }));
-			engineNode7.Value.Add(new EngineFloat("4Lit", new[] { 0.8f, 1f, 1.33f }));
-			engineNode7.Value.Add(new EngineFloat("dwVL", new float[3]));
-			engineNode7.Value.Add(new EngineFloat("dwCP", new[] { 1f, 1f, 1f }));
-			engineNode7.Value.Add(new EngineFloat("dsLn", new[] { 1.2f }));
-			engineNode7.Value.Add(new EngineInt32("0320", new int[1]));
-			engineNode7.Value.Add(new EngineBool("cvC2", new bool[1]));
-			engineNode7.Value.Add(new EngineBool("050H", new[] { true }));
-			engineNode7.Value.Add(new EngineInt32("ScDg", new int[1]));
-			engineNode7.Value.Add(new EngineBool("020J", new[] { true }));
-			engineNode6.Value.Add(engineNode7);
-			var engineNode8 = new EngineNode("Txbr", new IEngineValue[]
+			var textRanges = new EngineArray("TextRanges");
+			var rangeStyleNode = new EngineNode("Style");
+			rangeStyleNode.Value.Add(new EngineInt32("Scrp", new int[1]));
+			var rangeFontNode = new EngineNode("Font");
+			rangeFontNode.Value.Add(new EngineInt32("Prrp", new int[1]));
+			rangeFontNode.Value.Add(new EngineFloat("Rlin", new float[1]));
+			rangeFontNode.Value.Add(new EngineFloat("RPtP", new float[1]));
+			rangeFontNode.Value.Add(new EngineFloat("0322", new float[1]));
+			rangeFontNode.Value.Add(new EngineFloat("lsG2", new float[1]));
+			rangeFontNode.Value.Add(new EngineFloat("020S", new float[1]));
+			rangeFontNode.Value.Add(new EngineBool("020T", new[] { true }));
+			rangeFontNode.Value.Add(new EngineInt32("Vrsn", new[] { 6 }));
+			rangeFontNode.Value.Add(new EngineInt32("0316", new[] { 2 }));
+			rangeFontNode.Value.Add(new EngineInt32("0318", new[] { 2 }));
+			rangeFontNode.Value.Add(new EngineInt32("0319", new[] { 8 }));
+			rangeFontNode.Value.Add(new EngineFloat("Sz  ", new[] { 36f }));
+			rangeFontNode.Value.Add(new EngineFloat("4Lit", new[] { 0.8f, 1f, 1.33f }));
+			rangeFontNode.Value.Add(new EngineFloat("dwVL", new float[3]));
+			rangeFontNode.Value.Add(new EngineFloat("dwCP", new[] { 1f, 1f, 1f }));
+			rangeFontNode.Value.Add(new EngineFloat("dsLn", new[] { 1.2f }));
+			rangeFontNode.Value.Add(new EngineInt32("0320", new int[1]));
+			rangeFontNode.Value.Add(new EngineBool("cvC2", new bool[1]));
+			rangeFontNode.Value.Add(new EngineBool("050H", new[] { true }));
+			rangeFontNode.Value.Add(new EngineInt32("ScDg", new int[1]));
+			rangeFontNode.Value.Add(new EngineBool("020J", new[] { true }));
+			rangeStyleNode.Value.Add(rangeFontNode);
+			var rangeTxbrNode = new EngineNode("Txbr", new IEngineValue[]
 			{
 				new EngineFloat("DstO", new[] { 1f, 0f, 1f }),
 				new EngineFloat("DstN", new float[2])
 			});
-			engineArray.Value.Add(new EngineNode(new IEngineValue[] { engineNode6, engineNode8 }));
+			textRanges.Value.Add(new EngineNode(new IEngineValue[] { rangeStyleNode, rangeTxbrNode }));
 
 			// Length includes the trailing carriage return added to the descriptor text.
-			var engineInt2 = new EngineInt32("Text", new[] { text.Length + 1 });
-			engineInt2.UserBlanket = true;
-			var engineInt3 = new EngineInt32("textGridding", new[] { 1 });
-			engineNode.Add(engineNode2);
-			engineNode.Add(engineArray);
-			engineNode.Add(engineInt2);
-			engineNode.Add(engineInt3);
+			var textLength = new EngineInt32("Text", new[] { text.Length + 1 });
+			textLength.UserBlanket = true;
+			var textGridding = new EngineInt32("textGridding", new[] { 1 });
+			engineNode.Add(stylNode);
+			engineNode.Add(textRanges);
+			engineNode.Add(textLength);
+			engineNode.Add(textGridding);
 			return engineNode;
 		}
 
 		private EngineNode GetFontKey(string text, float size, Color color)
 		{
 			var engineNode = new EngineNode("ParagraphSheet");
-			var engineNode2 = new EngineNode("Styl", new EngineNode("Txt", new EngineNode("TxtR")));
-			engineNode.Add(engineNode2);
+			var stylNode = new EngineNode("Styl", new EngineNode("Txt", new EngineNode("TxtR")));
+			engineNode.Add(stylNode);
 			// Two ranges are written. They differ only in the LigO flag, which is false in the
 			// first and true in the second.
-			var item = new EngineArray("TextRanges", new EngineNode(new EngineNode("Txt", GetStyleRangesPrimary(false, size, color))));
-			item.Add(new EngineNode(new EngineNode("Txt", GetStyleRangesPrimary(true, size, color))));
-			engineNode.Add(item);
+			var textRanges = new EngineArray("TextRanges", new EngineNode(new EngineNode("Txt", GetStyleRangesPrimary(false, size, color))));
+			textRanges.Add(new EngineNode(new EngineNode("Txt", GetStyleRangesPrimary(true, size, color))));
+			engineNode.Add(textRanges);
 			// The range runs from 1 to text.Length + 1. The upper end counts the trailing carriage
 			// return, as in GetTextKey.
 			engineNode.Add(new EngineInt32("Text", new[] { 1, text.Length + 1 }));
@@ -370,37 +365,37 @@ namespace MELVOLIN.Common.Photoshop.DataType
 		private EngineNode GetPaintValues()
 		{
 			var engineNode = new EngineNode("Data");
-			var engineInt = new EngineInt32("Tag ", new[] { 1 });
-			var engineNode2 = new EngineNode("CBox");
-			engineNode2.Add(new EngineInt32("LBox", new int[1]));
-			var engineArray = new EngineArray("RBox");
-			var engineNode3 = new EngineNode();
-			engineNode3.Add(new EngineInt32("Nm  ", new int[1]));
-			engineNode3.Add(new EngineInt32("Othr", new int[1]));
-			var engineInt2 = new EngineInt32("RBox", new int[0]);
-			engineInt2.UserBlanket = true;
-			engineNode3.Add(new EngineNode("DomY", new IEngineValue[]
+			var tag = new EngineInt32("Tag ", new[] { 1 });
+			var cBox = new EngineNode("CBox");
+			cBox.Add(new EngineInt32("LBox", new int[1]));
+			var rBox = new EngineArray("RBox");
+			var rBoxEntry = new EngineNode();
+			rBoxEntry.Add(new EngineInt32("Nm  ", new int[1]));
+			rBoxEntry.Add(new EngineInt32("Othr", new int[1]));
+			var emptyRBox = new EngineInt32("RBox", new int[0]);
+			emptyRBox.UserBlanket = true;
+			rBoxEntry.Add(new EngineNode("DomY", new IEngineValue[]
 			{
 				new EngineInt32("LBox", new int[1]),
-				engineInt2
+				emptyRBox
 			}));
-			var engineNode4 = new EngineNode("DomX");
-			var engineNode5 = new EngineNode("HshY");
-			engineNode5.Add(new EngineInt32("Nm  ", new int[1]));
-			engineNode5.Add(new EngineFloat("HshX", new float[2]));
-			engineNode5.Add(new EngineNode("Rnam", new IEngineValue[]
+			var domX = new EngineNode("DomX");
+			var hshY = new EngineNode("HshY");
+			hshY.Add(new EngineInt32("Nm  ", new int[1]));
+			hshY.Add(new EngineFloat("HshX", new float[2]));
+			hshY.Add(new EngineNode("Rnam", new IEngineValue[]
 			{
 				new EngineInt32("Nm  ", new int[1]),
 				new EngineFloat("X   ", new[] { 1f, 0f }),
 				new EngineFloat("Y   ", new[] { 0f, 1f }),
 				new EngineFloat("Wght", new float[2])
 			}));
-			engineNode4.Add(engineNode5);
-			engineNode3.Add(engineNode4);
-			engineArray.Add(engineNode3);
-			engineNode2.Add(engineArray);
-			engineNode.Add(engineInt);
-			engineNode.Add(engineNode2);
+			domX.Add(hshY);
+			rBoxEntry.Add(domX);
+			rBox.Add(rBoxEntry);
+			cBox.Add(rBox);
+			engineNode.Add(tag);
+			engineNode.Add(cBox);
 			return engineNode;
 		}
 
@@ -411,42 +406,40 @@ namespace MELVOLIN.Common.Photoshop.DataType
 		private EngineNode GetParagraphRun(Font font, Color color)
 		{
 			var engineNode = new EngineNode("ParagraphRun");
-			var key = "Idn2";
-			var engineInt = new EngineInt32(key, new int[1]);
-			key = "Intr01";
-			var engineInt2 = new EngineInt32(key, new int[1]);
-			var engineArray = GetStyles();
-			var engineArray2 = GetSizes(font.Size, color);
-			var engineArray3 = new EngineArray("Auto");
+			var idn2 = new EngineInt32("Idn2", new int[1]);
+			var intr01 = new EngineInt32("Intr01", new int[1]);
+			var styles = GetStyles();
+			var sizes = GetSizes(font.Size, color);
+			var autoFonts = new EngineArray("Auto");
 
-			var engineNode2 = new EngineNode();
+			var callerFont = new EngineNode();
 			// The first "Auto" entry carries the caller's font name. The two entries after it are
 			// fixed.
-			engineNode2.Add(new EngineText("Name", new[] { font.Name }));
-			engineNode2.Add(new EngineInt32("Intr", new[] { 4 }));
-			engineNode2.Add(new EngineInt32("Bl  ", new[] { 1 }));
-			engineNode2.Add(new EngineInt32("Flag", new int[1]));
-			engineArray3.Add(engineNode2);
+			callerFont.Add(new EngineText("Name", new[] { font.Name }));
+			callerFont.Add(new EngineInt32("Intr", new[] { 4 }));
+			callerFont.Add(new EngineInt32("Bl  ", new[] { 1 }));
+			callerFont.Add(new EngineInt32("Flag", new int[1]));
+			autoFonts.Add(callerFont);
 
-			var engineNode3 = new EngineNode();
-			engineNode3.Add(new EngineText("Name", new[] { "BarlowCondensed-Regular" }));
-			engineNode3.Add(new EngineInt32("Intr", new[] { 4 }));
-			engineNode3.Add(new EngineInt32("Bl  ", new[] { 1 }));
-			engineNode3.Add(new EngineInt32("Flag", new int[1]));
-			engineArray3.Add(engineNode3);
+			var barlowFont = new EngineNode();
+			barlowFont.Add(new EngineText("Name", new[] { "BarlowCondensed-Regular" }));
+			barlowFont.Add(new EngineInt32("Intr", new[] { 4 }));
+			barlowFont.Add(new EngineInt32("Bl  ", new[] { 1 }));
+			barlowFont.Add(new EngineInt32("Flag", new int[1]));
+			autoFonts.Add(barlowFont);
 
-			var engineNode4 = new EngineNode();
-			engineNode4.Add(new EngineText("Name", new[] { "Light" }));
-			engineNode4.Add(new EngineInt32("Intr", new int[1]));
-			engineNode4.Add(new EngineInt32("Bl  ", new int[1]));
-			engineNode4.Add(new EngineInt32("Flag", new int[1]));
-			engineArray3.Add(engineNode4);
+			var lightFont = new EngineNode();
+			lightFont.Add(new EngineText("Name", new[] { "Light" }));
+			lightFont.Add(new EngineInt32("Intr", new int[1]));
+			lightFont.Add(new EngineInt32("Bl  ", new int[1]));
+			lightFont.Add(new EngineInt32("Flag", new int[1]));
+			autoFonts.Add(lightFont);
 
-			engineNode.Add(engineInt);
-			engineNode.Add(engineInt2);
-			engineNode.Add(engineArray);
-			engineNode.Add(engineArray2);
-			engineNode.Add(engineArray3);
+			engineNode.Add(idn2);
+			engineNode.Add(intr01);
+			engineNode.Add(styles);
+			engineNode.Add(sizes);
+			engineNode.Add(autoFonts);
 			engineNode.Add(new EngineFloat("Orientation", new[] { 0.583f }));
 			engineNode.Add(new EngineFloat("Ductus", new[] { 0.333f }));
 			engineNode.Add(new EngineFloat("Heft", new[] { 0.583f }));
@@ -465,29 +458,29 @@ namespace MELVOLIN.Common.Photoshop.DataType
 			var engineNode = new EngineNode();
 			engineNode.Add(new EngineText("Name", new[] { "val" }));
 			engineNode.Add(new EngineInt32("Scrp", new int[1]));
-			var engineNode2 = new EngineNode("Font");
-			engineNode2.Add(new EngineInt32("Prrp", new int[1]));
-			engineNode2.Add(new EngineFloat("Rlin", new float[1]));
-			engineNode2.Add(new EngineFloat("RPtP", new float[1]));
-			engineNode2.Add(new EngineFloat("0322", new float[1]));
-			engineNode2.Add(new EngineFloat("lsG2", new float[1]));
-			engineNode2.Add(new EngineFloat("020S", new float[1]));
-			engineNode2.Add(new EngineBool("020T", new[] { true }));
-			engineNode2.Add(new EngineInt32("Vrsn", new[] { 6 }));
-			engineNode2.Add(new EngineInt32("0316", new[] { 2 }));
-			engineNode2.Add(new EngineInt32("0318", new[] { 2 }));
-			engineNode2.Add(new EngineInt32("0319", new[] { 8 }));
-			engineNode2.Add(new EngineFloat("Sz  ", new[] { 36f }));
-			engineNode2.Add(new EngineFloat("4Lit", new[] { 0.8f, 1f, 1.33f }));
-			engineNode2.Add(new EngineFloat("dwVL", new float[3]));
-			engineNode2.Add(new EngineFloat("dwCP", new[] { 1f, 1f, 1f }));
-			engineNode2.Add(new EngineFloat("dsLn", new[] { 1.2f }));
-			engineNode2.Add(new EngineInt32("0320", new int[1]));
-			engineNode2.Add(new EngineBool("cvC2", new bool[1]));
-			engineNode2.Add(new EngineBool("050H", new bool[1]));
-			engineNode2.Add(new EngineInt32("ScDg", new int[1]));
-			engineNode2.Add(new EngineBool("020J", new bool[1]));
-			engineNode.Add(engineNode2);
+			var fontNode = new EngineNode("Font");
+			fontNode.Add(new EngineInt32("Prrp", new int[1]));
+			fontNode.Add(new EngineFloat("Rlin", new float[1]));
+			fontNode.Add(new EngineFloat("RPtP", new float[1]));
+			fontNode.Add(new EngineFloat("0322", new float[1]));
+			fontNode.Add(new EngineFloat("lsG2", new float[1]));
+			fontNode.Add(new EngineFloat("020S", new float[1]));
+			fontNode.Add(new EngineBool("020T", new[] { true }));
+			fontNode.Add(new EngineInt32("Vrsn", new[] { 6 }));
+			fontNode.Add(new EngineInt32("0316", new[] { 2 }));
+			fontNode.Add(new EngineInt32("0318", new[] { 2 }));
+			fontNode.Add(new EngineInt32("0319", new[] { 8 }));
+			fontNode.Add(new EngineFloat("Sz  ", new[] { 36f }));
+			fontNode.Add(new EngineFloat("4Lit", new[] { 0.8f, 1f, 1.33f }));
+			fontNode.Add(new EngineFloat("dwVL", new float[3]));
+			fontNode.Add(new EngineFloat("dwCP", new[] { 1f, 1f, 1f }));
+			fontNode.Add(new EngineFloat("dsLn", new[] { 1.2f }));
+			fontNode.Add(new EngineInt32("0320", new int[1]));
+			fontNode.Add(new EngineBool("cvC2", new bool[1]));
+			fontNode.Add(new EngineBool("050H", new bool[1]));
+			fontNode.Add(new EngineInt32("ScDg", new int[1]));
+			fontNode.Add(new EngineBool("020J", new bool[1]));
+			engineNode.Add(fontNode);
 			engineArray.Add(engineNode);
 			return engineArray;
 		}
@@ -501,50 +494,50 @@ namespace MELVOLIN.Common.Photoshop.DataType
 			var engineArray = new EngineArray("RunLengthArray");
 			var engineNode = new EngineNode();
 			engineNode.Add(new EngineText("Name", new[] { "val" }));
-			var engineNode2 = new EngineNode("TxtR");
-			engineNode2.Value.Add(new EngineInt32("Script", new int[1]));
-			engineNode2.Value.Add(new EngineFloat("Size ", new[] { size }));
-			engineNode2.Value.Add(new EngineBool("Synthetic", new bool[1]));
-			engineNode2.Value.Add(new EngineBool("Fvqt", new bool[1]));
-			engineNode2.Value.Add(new EngineBool("dsLn", new[] { true }));
-			engineNode2.Value.Add(new EngineFloat("Rot ", new float[1]));
-			engineNode2.Value.Add(new EngineFloat("Hlqz", new[] { 1f }));
-			engineNode2.Value.Add(new EngineFloat("Hglz", new[] { 1f }));
-			engineNode2.Value.Add(new EngineInt32("FontType", new int[1]));
-			engineNode2.Value.Add(new EngineBool("LigO", new[] { true }));
-			engineNode2.Value.Add(new EngineInt32("fld0", new int[1]));
-			engineNode2.Value.Add(new EngineFloat("Psn ", new float[1]));
-			engineNode2.Value.Add(new EngineInt32("Fld1", new int[1]));
-			engineNode2.Value.Add(new EngineInt32("Vsnp", new int[1]));
-			engineNode2.Value.Add(new EngineBool("FPUF", new bool[1]));
-			engineNode2.Value.Add(new EngineBool("Lold", new bool[1]));
-			engineNode2.Value.Add(new EngineBool("Rgtv", new[] { true }));
-			engineNode2.Value.Add(new EngineBool("HngP", new bool[1]));
-			engineNode2.Value.Add(new EngineInt32("ErgM", new[] { 2 }));
-			engineNode2.Value.Add(new EngineFloat("LChd", new float[1]));
-			engineNode2.Value.Add(new EngineInt32("Jlig", new[] { 2 }));
-			engineNode2.Value.Add(new EngineInt32("UprC", new int[1]));
-			engineNode2.Value.Add(new EngineBool("King", new bool[1]));
-			engineNode2.Value.Add(new EngineNode("Clr ", new IEngineValue[]
+			var txtRNode = new EngineNode("TxtR");
+			txtRNode.Value.Add(new EngineInt32("Script", new int[1]));
+			txtRNode.Value.Add(new EngineFloat("Size ", new[] { size }));
+			txtRNode.Value.Add(new EngineBool("Synthetic", new bool[1]));
+			txtRNode.Value.Add(new EngineBool("Fvqt", new bool[1]));
+			txtRNode.Value.Add(new EngineBool("dsLn", new[] { true }));
+			txtRNode.Value.Add(new EngineFloat("Rot ", new float[1]));
+			txtRNode.Value.Add(new EngineFloat("Hlqz", new[] { 1f }));
+			txtRNode.Value.Add(new EngineFloat("Hglz", new[] { 1f }));
+			txtRNode.Value.Add(new EngineInt32("FontType", new int[1]));
+			txtRNode.Value.Add(new EngineBool("LigO", new[] { true }));
+			txtRNode.Value.Add(new EngineInt32("fld0", new int[1]));
+			txtRNode.Value.Add(new EngineFloat("Psn ", new float[1]));
+			txtRNode.Value.Add(new EngineInt32("Fld1", new int[1]));
+			txtRNode.Value.Add(new EngineInt32("Vsnp", new int[1]));
+			txtRNode.Value.Add(new EngineBool("FPUF", new bool[1]));
+			txtRNode.Value.Add(new EngineBool("Lold", new bool[1]));
+			txtRNode.Value.Add(new EngineBool("Rgtv", new[] { true }));
+			txtRNode.Value.Add(new EngineBool("HngP", new bool[1]));
+			txtRNode.Value.Add(new EngineInt32("ErgM", new[] { 2 }));
+			txtRNode.Value.Add(new EngineFloat("LChd", new float[1]));
+			txtRNode.Value.Add(new EngineInt32("Jlig", new[] { 2 }));
+			txtRNode.Value.Add(new EngineInt32("UprC", new int[1]));
+			txtRNode.Value.Add(new EngineBool("King", new bool[1]));
+			txtRNode.Value.Add(new EngineNode("Clr ", new IEngineValue[]
 			{
 				new EngineInt32("Type", new[] { 1 }),
 				new EngineFloat("Val ", new[] { color.A / 255f, color.R / 255f, color.G / 255f, color.B / 255f })
 			}));
-			engineNode2.Value.Add(new EngineNode("Strk", new IEngineValue[]
+			txtRNode.Value.Add(new EngineNode("Strk", new IEngineValue[]
 			{
 				new EngineInt32("Type", new[] { 1 }),
 				new EngineFloat("Val ", new[] { 1f, 0f, 0f, 0f })
 			}));
-			engineNode2.Value.Add(new EngineBool("Fl  ", new[] { true }));
-			engineNode2.Value.Add(new EngineBool("Stl ", new bool[1]));
-			engineNode2.Value.Add(new EngineBool("Lig ", new[] { true }));
-			engineNode2.Value.Add(new EngineInt32("Qtnp", new[] { 1 }));
-			engineNode2.Value.Add(new EngineFloat("DNAS", new[] { 1f }));
-			engineNode2.Value.Add(new EngineInt32("Ligs", new int[1]));
-			engineNode2.Value.Add(new EngineBool("LClg", new bool[1]));
-			engineNode2.Value.Add(new EngineInt32("FDtC", new[] { 1 }));
-			engineNode2.Value.Add(new EngineInt32("FDtO", new[] { 2 }));
-			engineNode.Add(engineNode2);
+			txtRNode.Value.Add(new EngineBool("Fl  ", new[] { true }));
+			txtRNode.Value.Add(new EngineBool("Stl ", new bool[1]));
+			txtRNode.Value.Add(new EngineBool("Lig ", new[] { true }));
+			txtRNode.Value.Add(new EngineInt32("Qtnp", new[] { 1 }));
+			txtRNode.Value.Add(new EngineFloat("DNAS", new[] { 1f }));
+			txtRNode.Value.Add(new EngineInt32("Ligs", new int[1]));
+			txtRNode.Value.Add(new EngineBool("LClg", new bool[1]));
+			txtRNode.Value.Add(new EngineInt32("FDtC", new[] { 1 }));
+			txtRNode.Value.Add(new EngineInt32("FDtO", new[] { 2 }));
+			engineNode.Add(txtRNode);
 			engineArray.Add(engineNode);
 			return engineArray;
 		}
@@ -555,40 +548,38 @@ namespace MELVOLIN.Common.Photoshop.DataType
 		private EngineNode GetStyleRun(Font font, Color color)
 		{
 			var engineNode = new EngineNode("StyleRun");
-			var key = "Idn2";
-			var engineInt = new EngineInt32(key, new int[1]);
-			key = "Intr01";
-			var engineInt2 = new EngineInt32(key, new int[1]);
-			var engineArray = GetStyles();
-			var engineArray2 = GetSizes(font.Size, color);
-			var engineArray3 = new EngineArray("Auto");
+			var idn2 = new EngineInt32("Idn2", new int[1]);
+			var intr01 = new EngineInt32("Intr01", new int[1]);
+			var styles = GetStyles();
+			var sizes = GetSizes(font.Size, color);
+			var autoFonts = new EngineArray("Auto");
 
-			var engineNode2 = new EngineNode();
-			engineNode2.Add(new EngineText("Name", new[] { font.Name }));
-			engineNode2.Add(new EngineInt32("Intr", new[] { 4 }));
-			engineNode2.Add(new EngineInt32("Bl  ", new[] { 1 }));
-			engineNode2.Add(new EngineInt32("Flag", new int[1]));
-			engineArray3.Add(engineNode2);
+			var callerFont = new EngineNode();
+			callerFont.Add(new EngineText("Name", new[] { font.Name }));
+			callerFont.Add(new EngineInt32("Intr", new[] { 4 }));
+			callerFont.Add(new EngineInt32("Bl  ", new[] { 1 }));
+			callerFont.Add(new EngineInt32("Flag", new int[1]));
+			autoFonts.Add(callerFont);
 
-			var engineNode3 = new EngineNode();
-			engineNode3.Add(new EngineText("Name", new[] { "BarlowCondensed-Regular" }));
-			engineNode3.Add(new EngineInt32("Intr", new[] { 4 }));
-			engineNode3.Add(new EngineInt32("Bl  ", new[] { 1 }));
-			engineNode3.Add(new EngineInt32("Flag", new int[1]));
-			engineArray3.Add(engineNode3);
+			var barlowFont = new EngineNode();
+			barlowFont.Add(new EngineText("Name", new[] { "BarlowCondensed-Regular" }));
+			barlowFont.Add(new EngineInt32("Intr", new[] { 4 }));
+			barlowFont.Add(new EngineInt32("Bl  ", new[] { 1 }));
+			barlowFont.Add(new EngineInt32("Flag", new int[1]));
+			autoFonts.Add(barlowFont);
 
-			var engineNode4 = new EngineNode();
-			engineNode4.Add(new EngineText("Name", new[] { "Light" }));
-			engineNode4.Add(new EngineInt32("Intr", new int[1]));
-			engineNode4.Add(new EngineInt32("Bl  ", new int[1]));
-			engineNode4.Add(new EngineInt32("Flag", new int[1]));
-			engineArray3.Add(engineNode4);
+			var lightFont = new EngineNode();
+			lightFont.Add(new EngineText("Name", new[] { "Light" }));
+			lightFont.Add(new EngineInt32("Intr", new int[1]));
+			lightFont.Add(new EngineInt32("Bl  ", new int[1]));
+			lightFont.Add(new EngineInt32("Flag", new int[1]));
+			autoFonts.Add(lightFont);
 
-			engineNode.Add(engineInt);
-			engineNode.Add(engineInt2);
-			engineNode.Add(engineArray);
-			engineNode.Add(engineArray2);
-			engineNode.Add(engineArray3);
+			engineNode.Add(idn2);
+			engineNode.Add(intr01);
+			engineNode.Add(styles);
+			engineNode.Add(sizes);
+			engineNode.Add(autoFonts);
 			engineNode.Add(new EngineFloat("Orientation", new[] { 0.583f }));
 			engineNode.Add(new EngineFloat("Ductus", new[] { 0.333f }));
 			engineNode.Add(new EngineFloat("Heft", new[] { 0.583f }));

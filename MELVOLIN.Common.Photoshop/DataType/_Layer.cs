@@ -11,7 +11,7 @@ using MELVOLIN.Common.Photoshop.Extension;
 
 namespace MELVOLIN.Common.Photoshop.DataType
 {
-    internal class _Layer : IComparable<_Layer>, _ILayer, IDisposable
+    internal partial class _Layer : IComparable<_Layer>, _ILayer, IDisposable
     {
         /// <summary>
         /// The cached image of this layer

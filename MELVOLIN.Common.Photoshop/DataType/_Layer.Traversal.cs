@@ -16,9 +16,9 @@ namespace MELVOLIN.Common.Photoshop.DataType
             {
                 foreach (var item in this.ChildLayers)
                 {
-                    foreach (var child2 in this.YieldLayers(item))
+                    foreach (var descendant in this.YieldLayers(item))
                     {
-                        yield return child2;
+                        yield return descendant;
                     }
                 }
             }
@@ -32,9 +32,9 @@ namespace MELVOLIN.Common.Photoshop.DataType
             yield return layer;
             foreach (var item in layer.ChildLayers)
             {
-                foreach (var child2 in this.YieldLayers(item))
+                foreach (var descendant in this.YieldLayers(item))
                 {
-                    yield return child2;
+                    yield return descendant;
                 }
             }
         }
