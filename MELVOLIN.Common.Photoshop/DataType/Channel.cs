@@ -71,9 +71,9 @@ namespace MELVOLIN.Common.Photoshop.DataType
         /// Output layout: first a big-endian 16-bit encoded length for every row, then all the
         /// encoded rows. The length table must come before the row data.
         /// </summary>
-        private static byte[] rleEncode(byte[] source, int width, int height, CompressionMethod compresson)
+        private static byte[] rleEncode(byte[] source, int width, int height, CompressionMethod compression)
         {
-            if (compresson == CompressionMethod.Raw)
+            if (compression == CompressionMethod.Raw)
             {
                 return source;
             }
@@ -91,7 +91,7 @@ namespace MELVOLIN.Common.Photoshop.DataType
                         // Rows are width bytes long, so source must hold exactly width*height
                         // bytes, one byte per pixel.
                         byte[] sourceLine = sourceReader.ReadBytes(width);
-                        encodedData[i] = rleEncode(sourceLine, compresson);
+                        encodedData[i] = rleEncode(sourceLine, compression);
                         //write encoded data length
                         writer.Write(EndianConverter.ConvertEndian((short)encodedData[i].Length));
                     }
@@ -190,9 +190,9 @@ namespace MELVOLIN.Common.Photoshop.DataType
         /// 
         /// encode layer image data
         /// 
-        private static byte[] rleEncode(byte[] source, CompressionMethod compresson)
+        private static byte[] rleEncode(byte[] source, CompressionMethod compression)
         {
-            switch (compresson)
+            switch (compression)
             {
 
                 case CompressionMethod.Raw:

@@ -10,16 +10,16 @@ namespace MELVOLIN.Common.Photoshop.DataType
         /// </summary>
         /// <param name="length">Length of block.</param>
         /// <param name="overlayColorSpace">Overlay color space.</param>
-        /// <param name="colorCompoment">Color components (4 values).</param>
+        /// <param name="colorComponents">Color components (4 values).</param>
         /// <param name="opacity">Opacity (0-100).</param>
         /// <param name="kind">Kind.</param>
         /// <param name="filter">Filter. (length bytes) zero.</param>
-        public GlobalLayerMaskInfo(int length, short overlayColorSpace, byte[] colorCompoment, short opacity, byte kind, byte[] filter)
+        public GlobalLayerMaskInfo(int length, short overlayColorSpace, byte[] colorComponents, short opacity, byte kind, byte[] filter)
         {
             // The block length is stored as given and not checked against the other fields.
             Length = length;
             OverlayColorSpace = overlayColorSpace;
-            ColorComponents = colorCompoment;
+            ColorComponents = colorComponents;
             Opacity = opacity;
             Kind = kind;
             Filter = filter;

@@ -86,7 +86,7 @@ namespace MELVOLIN.Common.Photoshop.Drawing
             return bitmap;
         }
 
-        private byte[,] ReadBytes(BinaryReader seri, FileHeader header)
+        private byte[,] ReadBytes(BinaryReader reader, FileHeader header)
         {
             int i, j, cnt;
 
@@ -102,11 +102,11 @@ namespace MELVOLIN.Common.Photoshop.Drawing
 
                 while (i < total)
                 {
-                    cnt = seri.ReadByte();
+                    cnt = reader.ReadByte();
 
                     if (cnt > 128)
                     {
-                        byte b = seri.ReadByte();
+                        byte b = reader.ReadByte();
 
                         for (k = 0; k < (cnt ^ 0xff) + 2; k++)
                         {
@@ -119,7 +119,7 @@ namespace MELVOLIN.Common.Photoshop.Drawing
                     {
                         for (k = 0; k < cnt + 1; k++)
                         {
-                            datas[j, i] = seri.ReadByte();
+                            datas[j, i] = reader.ReadByte();
 
                             i++;
                         }

@@ -36,7 +36,7 @@ namespace MELVOLIN.Common.Photoshop.ImageResource
         #region Private Methods
         protected bool IsValidResource(ImageResourceBlock block)
         {
-            return (GetInfoAttributes().Count(n => n.ReousrceID == block.ID) > 0);
+            return (GetInfoAttributes().Count(n => n.ResourceID == block.ID) > 0);
         }
 
         protected IEnumerable<ImageResourceData> GetInfoAttributes()
@@ -50,7 +50,7 @@ namespace MELVOLIN.Common.Photoshop.ImageResource
     public sealed class ImageResourceData : System.Attribute
     {
         #region Properties
-        public ResourceID ReousrceID
+        public ResourceID ResourceID
         {
             get;
             set;
@@ -58,7 +58,7 @@ namespace MELVOLIN.Common.Photoshop.ImageResource
         #endregion
 
         #region Constructor
-        public ImageResourceData(ResourceID resourceID) { ReousrceID = resourceID; }
+        public ImageResourceData(ResourceID resourceID) { ResourceID = resourceID; }
         #endregion
     }
 }
