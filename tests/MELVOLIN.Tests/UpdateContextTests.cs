@@ -69,7 +69,7 @@ namespace MELVOLIN.Tests
             var states = new List<string>();
             var succeeded = false;
             context.StateChanged += states.Add;
-            context.Successe += (s, e) => succeeded = true;
+            context.Success += (s, e) => succeeded = true;
 
             using (StartServer())
             {

@@ -35,7 +35,7 @@ namespace MELVOLIN.Common.Update
                 _progress.Value = Math.Min(current, _progress.Maximum);
                 _file.Text = message;
             });
-            _context.Successe += (sender, e) => OnUI(() =>
+            _context.Success += (sender, e) => OnUI(() =>
             {
                 _context.Startup();
                 Close();

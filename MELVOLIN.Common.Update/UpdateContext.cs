@@ -21,7 +21,7 @@ namespace MELVOLIN.Common.Update
 
         public event StateChangedHandler StateChanged;
         public event ProgressChangedHandler ProgressChanged;
-        public event EventHandler Successe;
+        public event EventHandler Success;
         public event EventHandler Fail;
 
         #endregion
@@ -147,16 +147,16 @@ namespace MELVOLIN.Common.Update
 
         private List<StorageSyncItem> BuildSyncItems(IEnumerable<LocalFile> localFiles)
         {
-            var dictionaries = new Dictionary<string, StorageSyncItem>();
+            var syncItemsByFileName = new Dictionary<string, StorageSyncItem>();
 
             // Step #1:  Add all cloud storage files to list            
             foreach (var cloudStorageFile in this.UpdateInformation.Items)
             {
                 StorageSyncItem storageSyncItem = null;
-                if (!dictionaries.TryGetValue(cloudStorageFile.FileName, out storageSyncItem))
+                if (!syncItemsByFileName.TryGetValue(cloudStorageFile.FileName, out storageSyncItem))
                 {
                     storageSyncItem = new StorageSyncItem();
-                    dictionaries.Add(cloudStorageFile.FileName, storageSyncItem);
+                    syncItemsByFileName.Add(cloudStorageFile.FileName, storageSyncItem);
                 }
                 storageSyncItem.CloudFile = cloudStorageFile;
             }
@@ -166,14 +166,14 @@ namespace MELVOLIN.Common.Update
             {
                 StorageSyncItem storageSyncItem = null;
                 var file = localFile.FileName.Replace("\\", "/");
-                if (dictionaries.TryGetValue(file, out storageSyncItem))
+                if (syncItemsByFileName.TryGetValue(file, out storageSyncItem))
                 {
                     storageSyncItem.LocalFile = localFile;
                 }
             }
 
             // Step #3:  Build the list of sync items to return.
-            var syncItems = new List<StorageSyncItem>(dictionaries.Values);
+            var syncItems = new List<StorageSyncItem>(syncItemsByFileName.Values);
             syncItems.ForEach(s => s.Initialize());
             return syncItems;
         }
@@ -358,7 +358,7 @@ namespace MELVOLIN.Common.Update
             }
 
             OnStateChanged("Complete Update");
-            if (Successe != null) Successe(this, EventArgs.Empty);
+            if (Success != null) Success(this, EventArgs.Empty);
         }
 
         private static bool IsInsideDirectory(string path, string baseDirectory)

@@ -93,11 +93,11 @@ namespace MELVOLIN.Common.Update
         /// <summary>
         /// 获取文件的MD5信息
         /// </summary>
-        /// <param name="_file"></param>
+        /// <param name="file"></param>
         /// <returns></returns>
-        public static string ComputeHash(FileInfo _file)
+        public static string ComputeHash(FileInfo file)
         {
-            using (Stream fileStream = _file.OpenRead())
+            using (Stream fileStream = file.OpenRead())
             {
                 using (var alg = System.Security.Cryptography.MD5.Create())
                 {
