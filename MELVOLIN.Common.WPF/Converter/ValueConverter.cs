@@ -25,7 +25,7 @@ namespace MELVOLIN.Common.Converter
             {
                 // Reached for failures in the cast and in the subclass Convert alike; a value that
                 // is no TIn reaches the fallback as default(TIn).
-                return GetConveterFallback(value is TIn ? (TIn)value : default(TIn));
+                return GetConverterFallback(value is TIn ? (TIn)value : default(TIn));
             }
         }
         
@@ -39,7 +39,7 @@ namespace MELVOLIN.Common.Converter
             {
                 // Reached for failures in the cast and in the subclass ConvertBack alike; a value that
                 // is no TOut reaches the fallback as default(TOut).
-                return GetConveterBackFallback(value is TOut ? (TOut)value : default(TOut));
+                return GetConverterBackFallback(value is TOut ? (TOut)value : default(TOut));
             }
         }
 
@@ -60,7 +60,7 @@ namespace MELVOLIN.Common.Converter
         /// </summary>
         /// <param name="value">The failed to convert value</param>
         /// <returns>A <typeparamref name="TOut"/></returns>
-        protected virtual TOut GetConveterFallback(TIn value)
+        protected virtual TOut GetConverterFallback(TIn value)
         {
             return default(TOut);
         }
@@ -70,7 +70,7 @@ namespace MELVOLIN.Common.Converter
         /// </summary>
         /// <param name="value">The failed to convert value</param>
         /// <returns>A <typeparamref name="TIn"/></returns>
-        protected virtual TIn GetConveterBackFallback(TOut value)
+        protected virtual TIn GetConverterBackFallback(TOut value)
         {
             return default(TIn);
         }

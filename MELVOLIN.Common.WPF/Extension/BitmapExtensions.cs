@@ -170,28 +170,28 @@ namespace MELVOLIN.Common.Extension
                 // The header is read from the start of the stream, whatever its current position.
                 memoryStream.Seek(0, SeekOrigin.Begin);
 
-                // Ptoshop IDs
-                int lPTshopDIBDataOffsetInStarm = binaryReader.ReadInt32();
-                int lPTshopDIBWidth = binaryReader.ReadInt32();
-                int lPTshopDIBHeight = binaryReader.ReadInt32();
+                // Photoshop DIB header
+                int dataOffset = binaryReader.ReadInt32();
+                int width = binaryReader.ReadInt32();
+                int height = binaryReader.ReadInt32();
 
                 // Rejects a non-positive size, or an offset outside the stream, before anything is
                 // allocated.
-                if (lPTshopDIBWidth <= 0 || lPTshopDIBHeight <= 0 ||
-                    lPTshopDIBDataOffsetInStarm < 0 || lPTshopDIBDataOffsetInStarm > memoryStream.Length)
+                if (width <= 0 || height <= 0 ||
+                    dataOffset < 0 || dataOffset > memoryStream.Length)
                 {
                     return null;
                 }
 
                 // The long product avoids int overflow: 40000 x 40000 x 4 = 6,400,000,000, which
                 // exceeds Int32 and fails the length check instead of wrapping.
-                long dataLength = (long)lPTshopDIBWidth * lPTshopDIBHeight * 4; // Four bytes per pixel
-                if (dataLength > memoryStream.Length - lPTshopDIBDataOffsetInStarm)
+                long dataLength = (long)width * height * 4; // Four bytes per pixel
+                if (dataLength > memoryStream.Length - dataOffset)
                 {
                     return null;
                 }
 
-                memoryStream.Seek(lPTshopDIBDataOffsetInStarm, SeekOrigin.Begin);
+                memoryStream.Seek(dataOffset, SeekOrigin.Begin);
 
                 // Read DIB bytes
                 int arraySize = (int)dataLength;
@@ -212,11 +212,11 @@ namespace MELVOLIN.Common.Extension
                 // Rotate bytedata tops to bottom
                 unsafe
                 {
-                    fixed (byte* resizedImeData = bytes)
+                    fixed (byte* pixels = bytes)
                     {
-                        var intPtr = new IntPtr(resizedImeData);
+                        var intPtr = new IntPtr(pixels);
                         // A stride of width*4 matches unpadded 32bpp rows.
-                        using (var image = new Bitmap(lPTshopDIBWidth, lPTshopDIBHeight, lPTshopDIBWidth * 4,
+                        using (var image = new Bitmap(width, height, width * 4,
                                                PixelFormat.Format32bppArgb, intPtr))
                         {
                             // Because the Adobe Photoshop DIBv5 photo format are upside down, we need to flip in order to show correctly
