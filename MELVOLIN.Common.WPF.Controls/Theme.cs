@@ -103,8 +103,8 @@ namespace MELVOLIN.Common.Controls
                 // shared target only preloads them and applies them when the application starts.
                 if (sender is FrameworkElement)
                 {
-                    var themeRd = GetThemeResourceDictionaries(assemblyName);
-                    ApplyThemeResource((sender as FrameworkElement).Resources, themeRd);
+                    var themeDictionaries = GetThemeResourceDictionaries(assemblyName);
+                    ApplyThemeResource((sender as FrameworkElement).Resources, themeDictionaries);
                 }
                 else if (!isDesignTime)
                 {
@@ -123,19 +123,18 @@ namespace MELVOLIN.Common.Controls
         /// <summary>
         /// 테마에서 사용될 리소스 정보 및 색상값 맵핑
         /// </summary>
-        public static List<ResourceDictionary> GetThemeResourceDictionaries(string themePath)
+        public static List<ResourceDictionary> GetThemeResourceDictionaries(string themeAssemblyName)
         {
             // A cached theme is returned as is, even if the color table has changed since it was
             // loaded.
-            if (ThemeResourceDictionaries.ContainsKey(themePath))
-                return ThemeResourceDictionaries[themePath];
+            if (ThemeResourceDictionaries.ContainsKey(themeAssemblyName))
+                return ThemeResourceDictionaries[themeAssemblyName];
 
-            string themeAssemblyName = themePath;
-            var asm = Assembly.Load(themeAssemblyName);
+            var assembly = Assembly.Load(themeAssemblyName);
             // WPF compiles an assembly's XAML into the "<name>.g.resources" manifest resource as
             // BAML entries.
-            var resourceName = asm.GetName().Name + ".g.resources";
-            var baseResourceStream = asm.GetManifestResourceStream(resourceName);
+            var resourceName = assembly.GetName().Name + ".g.resources";
+            var baseResourceStream = assembly.GetManifestResourceStream(resourceName);
 
             if (baseResourceStream == null)
                 throw new InvalidOperationException("Resource Not Found.");
@@ -179,7 +178,7 @@ namespace MELVOLIN.Common.Controls
             if (colorTable != null)
                 resourceDictionaries.Add(colorTable);
 
-            ThemeResourceDictionaries[themePath] = resourceDictionaries;
+            ThemeResourceDictionaries[themeAssemblyName] = resourceDictionaries;
 
             return resourceDictionaries;
         }
@@ -208,8 +207,8 @@ namespace MELVOLIN.Common.Controls
             var theme = GetTheme(Application.Current);
             // Without a cached entry for the current theme, startup applies nothing.
             if (!ThemeResourceDictionaries.ContainsKey(theme)) return;
-            var themeRd = ThemeResourceDictionaries[theme];
-            ApplyThemeResource(Application.Current.Resources, themeRd);
+            var themeDictionaries = ThemeResourceDictionaries[theme];
+            ApplyThemeResource(Application.Current.Resources, themeDictionaries);
         }
 
         private static void ApplyThemeResource(ResourceDictionary target, IEnumerable<ResourceDictionary> loadedThemeResourceDictionary)
