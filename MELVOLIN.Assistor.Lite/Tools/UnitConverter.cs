@@ -67,14 +67,14 @@ namespace MELVOLIN.Assistor.Lite.Tools
 		/// from. The position is converted to screen coordinates because GetPixel reads the whole
 		/// desktop DC.
 		/// </summary>
-		private void Update(object o)
+		private void Update(object state)
 		{
 			Dispatcher.Invoke(
 				  new Action(() =>
 				  {
 					  var point = System.Windows.Input.Mouse.GetPosition(this);
-					  var point2 = PointToScreen(point);
-					  var color = GetPixelColor((int)point2.X, (int)point2.Y);
+					  var screenPoint = PointToScreen(point);
+					  var color = GetPixelColor((int)screenPoint.X, (int)screenPoint.Y);
 					  SelectedColor = color;
 				  }),
 				  DispatcherPriority.Input, null);
@@ -168,7 +168,7 @@ namespace MELVOLIN.Assistor.Lite.Tools
 		#endregion
 		public void Rgb_TextChanged(object sender, TextChangedEventArgs e)
 		{
-			var rgbArray = RgbTextToIntArray(Rgb.Text);
+			var rgbArray = RgbTextToByteArray(Rgb.Text);
 			if (rgbArray == null)
 				return;
 			try
@@ -182,18 +182,15 @@ namespace MELVOLIN.Assistor.Lite.Tools
 		/// Accepts three comma-separated numbers of up to three digits, with spaces allowed. For
 		/// example, " 12, 34 ,56" gives {12,34,56}, while "300,0,0" gives null.
 		/// </summary>
-		private static byte[] RgbTextToIntArray(string input)
+		private static byte[] RgbTextToByteArray(string input)
 		{
 			string pattern = @"^\s*(\d{1,3})\s*,\s*(\d{1,3})\s*,\s*(\d{1,3})\s*$";
-			var matches = Regex.Match(input, pattern);
-			if (matches.Groups.Count != 4)
+			var match = Regex.Match(input, pattern);
+			if (match.Groups.Count != 4)
 				return null;
-			var r = matches.Groups[1].Value;
-			var g = matches.Groups[2].Value;
-			var b = matches.Groups[3].Value;
-			var rInt = int.Parse(r);
-			var gInt = int.Parse(g);
-			var bInt = int.Parse(b);
+			var rInt = int.Parse(match.Groups[1].Value);
+			var gInt = int.Parse(match.Groups[2].Value);
+			var bInt = int.Parse(match.Groups[3].Value);
 			if (rInt > 255 || gInt > 255 || bInt > 255)
 				return null;
 

@@ -144,8 +144,8 @@ namespace MELVOLIN.Assistor.Lite.Tools
 							}
 						}
 
-						var filename1 = path + SelectedDeficiencyType + ".png";
-						Process.Start("rundll32", @"url.dll,FileProtocolHandler " + filename1);
+						var selectedFileName = path + SelectedDeficiencyType + ".png";
+						Process.Start("rundll32", @"url.dll,FileProtocolHandler " + selectedFileName);
 						IsEnabled = true;
 					}
 					catch (Exception)
