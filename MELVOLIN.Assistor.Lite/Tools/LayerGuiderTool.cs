@@ -88,8 +88,8 @@ namespace MELVOLIN.Assistor.Lite.Tools
         {
             Dictionary<string, object> result = new Dictionary<string, object>(this.Options.Values);
             PropertyInfo[] properties = this.Options.GetType().GetProperties();
-            Dictionary<string, PropertyInfo> temp = properties.ToDictionary(e => e.Name);
-            foreach (KeyValuePair<string, PropertyInfo> item in temp)
+            Dictionary<string, PropertyInfo> propertiesByName = properties.ToDictionary(e => e.Name);
+            foreach (KeyValuePair<string, PropertyInfo> item in propertiesByName)
             {
                 PropertyInfo propertyInfo = item.Value;
                 if (propertyInfo.IsDefined(typeof(DefaultValueAttribute), false) == false) { continue; }
@@ -169,7 +169,7 @@ namespace MELVOLIN.Assistor.Lite.Tools
         public void ExecuteCapture()
         {
             this.AppendLog(LogType.Use, LogSubType.Processing, AssistorLogType.LayerDescriptor_Snips);
-            this.Handle(MELVOLIN.Common.Photoshop.Script.ScriptProvider.Execute(ScriptMethodType.Capture, false, string.Empty, UnitType.Pixel));
+            this.Handle(ScriptProvider.Execute(ScriptMethodType.Capture, false, string.Empty, UnitType.Pixel));
         }
 
         /// <summary>
