@@ -46,7 +46,7 @@ namespace MELVOLIN.Assistor.Lite.Tools
 
             InitializeComponent();
 
-            this.Loaded += new RoutedEventHandler(LayerDescriptor_Loaded);
+            this.Loaded += new RoutedEventHandler(LayerGuider_Loaded);
         }
 
         private void OnShowOptionsExecuteCommand(object obj)
@@ -67,24 +67,24 @@ namespace MELVOLIN.Assistor.Lite.Tools
            scope.Dispose();
         }
 
-        void LayerDescriptor_Loaded(object sender, RoutedEventArgs e)
+        void LayerGuider_Loaded(object sender, RoutedEventArgs e)
         {
             // Loaded can fire again each time the control re-enters the visual tree. Tag marks
             // that the hotkeys are already registered, so they are registered only once.
             if (Tag != null) return;
 
-            var hs = PresentationSource.FromVisual(Application.Current.MainWindow) as System.Windows.Interop.HwndSource;
+            var hwndSource = PresentationSource.FromVisual(Application.Current.MainWindow) as System.Windows.Interop.HwndSource;
 
             // With no window handle yet, Tag stays null and registration is retried on the next
             // Loaded.
-            if (hs == null) return;
-            GlobalHotKey.Register(hs.Handle, ModifierKeys.Alt, GlobalHotKey.Keys.D1).Pressed += new HotKeyHandler(OnHotKeyPressed);
-            GlobalHotKey.Register(hs.Handle, ModifierKeys.Alt, GlobalHotKey.Keys.D2).Pressed += new HotKeyHandler(OnHotKeyPressed);
-            GlobalHotKey.Register(hs.Handle, ModifierKeys.Alt, GlobalHotKey.Keys.D3).Pressed += new HotKeyHandler(OnHotKeyPressed);
-            GlobalHotKey.Register(hs.Handle, ModifierKeys.Alt, GlobalHotKey.Keys.D4).Pressed += new HotKeyHandler(OnHotKeyPressed);
-            GlobalHotKey.Register(hs.Handle, ModifierKeys.Alt, GlobalHotKey.Keys.Q).Pressed += new HotKeyHandler(OnHotKeyPressed);
-            GlobalHotKey.Register(hs.Handle, ModifierKeys.Alt, GlobalHotKey.Keys.W).Pressed += new HotKeyHandler(OnHotKeyPressed);
-            GlobalHotKey.Register(hs.Handle, ModifierKeys.Alt, GlobalHotKey.Keys.E).Pressed += new HotKeyHandler(OnHotKeyPressed);
+            if (hwndSource == null) return;
+            GlobalHotKey.Register(hwndSource.Handle, ModifierKeys.Alt, GlobalHotKey.Keys.D1).Pressed += new HotKeyHandler(OnHotKeyPressed);
+            GlobalHotKey.Register(hwndSource.Handle, ModifierKeys.Alt, GlobalHotKey.Keys.D2).Pressed += new HotKeyHandler(OnHotKeyPressed);
+            GlobalHotKey.Register(hwndSource.Handle, ModifierKeys.Alt, GlobalHotKey.Keys.D3).Pressed += new HotKeyHandler(OnHotKeyPressed);
+            GlobalHotKey.Register(hwndSource.Handle, ModifierKeys.Alt, GlobalHotKey.Keys.D4).Pressed += new HotKeyHandler(OnHotKeyPressed);
+            GlobalHotKey.Register(hwndSource.Handle, ModifierKeys.Alt, GlobalHotKey.Keys.Q).Pressed += new HotKeyHandler(OnHotKeyPressed);
+            GlobalHotKey.Register(hwndSource.Handle, ModifierKeys.Alt, GlobalHotKey.Keys.W).Pressed += new HotKeyHandler(OnHotKeyPressed);
+            GlobalHotKey.Register(hwndSource.Handle, ModifierKeys.Alt, GlobalHotKey.Keys.E).Pressed += new HotKeyHandler(OnHotKeyPressed);
                         
             Tag = new object();
         }
