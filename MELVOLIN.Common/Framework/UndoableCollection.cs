@@ -42,28 +42,28 @@ namespace MELVOLIN.Common.Framework
             // CompareExchange, the loop retries with the newer value, so no subscription is lost.
             add
             {
-                NotifyCollectionChangedEventHandler notifyCollectionChangedEventHandler = collectionChanged;
+                NotifyCollectionChangedEventHandler currentHandler = collectionChanged;
                 NotifyCollectionChangedEventHandler comparand;
                 do
                 {
-                    comparand = notifyCollectionChangedEventHandler;
-                    NotifyCollectionChangedEventHandler value2 = (NotifyCollectionChangedEventHandler)Delegate.Combine(comparand, value);
-                    notifyCollectionChangedEventHandler = System.Threading.Interlocked.CompareExchange(ref collectionChanged, value2, comparand);
+                    comparand = currentHandler;
+                    NotifyCollectionChangedEventHandler updatedHandler = (NotifyCollectionChangedEventHandler)Delegate.Combine(comparand, value);
+                    currentHandler = System.Threading.Interlocked.CompareExchange(ref collectionChanged, updatedHandler, comparand);
 
-                } while (notifyCollectionChangedEventHandler != comparand);
+                } while (currentHandler != comparand);
             }
             remove
             {
                 // Same retry loop as add, removing the handler instead.
-                NotifyCollectionChangedEventHandler notifyCollectionChangedEventHandler = collectionChanged;
+                NotifyCollectionChangedEventHandler currentHandler = collectionChanged;
                 NotifyCollectionChangedEventHandler comparand;
                 do
                 {
-                    comparand = notifyCollectionChangedEventHandler;
-                    NotifyCollectionChangedEventHandler value2 = (NotifyCollectionChangedEventHandler)Delegate.Remove(comparand, value);
-                    notifyCollectionChangedEventHandler = System.Threading.Interlocked.CompareExchange(ref collectionChanged, value2, comparand);
+                    comparand = currentHandler;
+                    NotifyCollectionChangedEventHandler updatedHandler = (NotifyCollectionChangedEventHandler)Delegate.Remove(comparand, value);
+                    currentHandler = System.Threading.Interlocked.CompareExchange(ref collectionChanged, updatedHandler, comparand);
 
-                } while (notifyCollectionChangedEventHandler != comparand);
+                } while (currentHandler != comparand);
             }
         }
 
